@@ -208,7 +208,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
 				// Continue and Valid pass; Invalid, Error and Warning all reject OK and return the
 				// message to the dialog.
-				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, ref retMsg);
+				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, out retMsg);
 				if(aMsgCatagory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);

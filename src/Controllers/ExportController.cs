@@ -160,7 +160,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
 				// Continue and Valid pass; Invalid, Error and Warning all keep the dialog open,
 				// with retMsg as the message.
-				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, ref retMsg);
+				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, out retMsg);
 				if(aMsgCatagory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);

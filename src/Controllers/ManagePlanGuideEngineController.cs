@@ -94,14 +94,18 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 int i = 0;
                 TMessageType TypeMsgRtn;
 
-                // Only the create and replace commands are handled here; any other command falls
-                // through and returns null.
+                // The create and replace commands and the data service's synchronous commands are
+                // handled here; any other command falls through and returns null.
                 switch (YourCommandStructure.Command)
                 {
                     case ManagePlanGuideCommand.ReplacePlanGuideNoIntrusive:
                     case ManagePlanGuideCommand.CreatePlanGuideSQL:
                     case ManagePlanGuideCommand.ReplacePlanGuide:
                     case ManagePlanGuideCommand.CreatePlanGuide:
+                    case ManagePlanGuideCommand.ConnectToDatabase:
+                    case ManagePlanGuideCommand.DisconnectFromDatabase:
+                    case ManagePlanGuideCommand.MergeSession:
+                    case ManagePlanGuideCommand.GetSessionScript:
                         // The XML is built from the command and its data at call time, so changes
                         // to CommandData made after this point do not reach the engine.
                         MsgRtn = ExecuteInEngine(

@@ -8,12 +8,9 @@ using Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels;
 using Torritix.Tuning.Common.Applications.Interfaces;
 using Torritix.Tuning.SQLSvr.Business.Common;
 using Torritix.Tuning.Common.Applications.Tab;
-using Torritix.Tuning.Common.Business.ErrorMapping;
-using Torritix.Tuning.Common.Business.ExceptionHandling;
 using Torritix.Tuning.Common.Business.StatusBar;
 using Torritix.Tuning.Common.Foundation.Utils;
 using Torritix.Tuning.SQLSvr.Applications.Common;
-using Torritix.Tuning.SQLSvr.Applications.Common.Messages;
 using Torritix.Tuning.SQLSvr.Domain.ManagePlanGuide;
 
 namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers

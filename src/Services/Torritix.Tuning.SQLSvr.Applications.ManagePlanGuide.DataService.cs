@@ -261,9 +261,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 PGSession tempSession = PGSessions.First(session => session.ConnectionProfile.Equals(aSession.ConnectionProfile));
                 tempSessions.Add(tempSession.Clone());
 
-                // The busy key is taken for CurrentSession, not for aSession. The Result reply
-                // releases the key for the returned session.
-                AddConcurrent(ManagePlanGuideCommand.DisconnectFromDatabase, CurrentSession);
+                // The busy key is taken for the session being closed, whose key the Result reply
+                // releases.
+                AddConcurrent(ManagePlanGuideCommand.DisconnectFromDatabase, tempSession);
 
                 ManagePlanGuideCommandStructure tempCommandStructure = new ManagePlanGuideCommandStructure()
                 {

@@ -1,4 +1,3 @@
-using System.Windows.Media.Animation;
 using System.Waf.Applications;
 
 namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Views
