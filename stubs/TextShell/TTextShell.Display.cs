@@ -102,30 +102,28 @@ namespace TextShell
         }
 
         /// <summary>
-        /// Asks a yes/no question and reads "yes" or "no" (the end of the input answers no).
+        /// Asks a yes/no question and reads the answer: "yes" (or "y") is yes; "no", any other line
+        /// and the end of the input are no.
         /// </summary>
         public bool AskYesNo(string aCaption, string aMessage)
         {
             ShowMessageBox("Question", aCaption, aMessage + " (yes/no)");
-            while (true)
+            string lLine = ReadLine();
+            if (lLine == null)
             {
-                string lLine = ReadLine();
-                if (lLine == null)
-                {
-                    WriteLine("  no (end of input)");
-                    return false;
-                }
-                string lAnswer = lLine.Trim().ToLowerInvariant();
-                if (lAnswer == "yes" || lAnswer == "y")
-                {
-                    return true;
-                }
-                if (lAnswer == "no" || lAnswer == "n")
-                {
-                    return false;
-                }
-                WriteLine("  answer yes or no");
+                WriteLine("  no (end of input)");
+                return false;
             }
+            string lAnswer = lLine.Trim().ToLowerInvariant();
+            if (lAnswer == "yes" || lAnswer == "y")
+            {
+                return true;
+            }
+            if (lAnswer != "no" && lAnswer != "n")
+            {
+                WriteLine("  taken as no (the answer is yes or no)");
+            }
+            return false;
         }
 
         #endregion

@@ -178,22 +178,21 @@ namespace TextShell
                 {
                     continue;
                 }
-                bool lQuit = false;
                 try
                 {
-                    lQuit = Perform(lLine);
+                    // "quit" asks the modules at once, before the queued work runs.
+                    if (Perform(lLine))
+                    {
+                        Quit();
+                    }
                 }
                 catch (Exception lEx)
                 {
                     WriteError(lEx);
                 }
-                if (lRunQueued)
+                if (lRunQueued && !FClosed)
                 {
                     RunQueuedWork();
-                }
-                if (lQuit)
-                {
-                    Quit();
                 }
             }
             FOut.Flush();
@@ -236,15 +235,21 @@ namespace TextShell
         /// </summary>
         public int RunQueuedWork()
         {
-            try
+            int lCount = 0;
+            while (EngineController.HasQueuedWork)
             {
-                return EngineController.RunQueuedWork();
+                try
+                {
+                    lCount += EngineController.RunQueuedWork();
+                }
+                catch (Exception lEx)
+                {
+                    // The failed item is gone; the rest still run.
+                    lCount++;
+                    WriteError(lEx);
+                }
             }
-            catch (Exception lEx)
-            {
-                WriteError(lEx);
-                return 0;
-            }
+            return lCount;
         }
 
         /// <summary>

@@ -72,6 +72,20 @@ namespace TextShell
         /// </summary>
         public static PropertyInfo FindProperty(object aViewModel, string aName, out object aOwner)
         {
+            // "ChildView.Property": the property of that child view's view model.
+            int lDot = aName.IndexOf('.');
+            if (lDot > 0)
+            {
+                object lChildOwner;
+                PropertyInfo lChild = FindProperty(aViewModel, aName.Substring(0, lDot), out lChildOwner);
+                IView lChildView = lChild == null ? null : lChild.GetValue(lChildOwner, null) as IView;
+                if (lChildView == null || lChildView.DataContext == null)
+                {
+                    aOwner = null;
+                    return null;
+                }
+                return FindProperty(lChildView.DataContext, aName.Substring(lDot + 1), out aOwner);
+            }
             foreach (object lViewModel in ViewModels(aViewModel))
             {
                 PropertyInfo lProperty = VisibleProperties(lViewModel).FirstOrDefault(

@@ -2,12 +2,15 @@
 // picker views: one plain view class per view interface, holding its DataContext (the view model),
 // its title, the home view's filter panel state and the dialogs' Closing events.
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Waf.Applications;
 using Torritix.Tuning.SQLSvr.Applications.Common.Views;
+using Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Interfaces;
 using Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels;
 using Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Views;
+using Torritix.Tuning.SQLSvr.Domain.ManagePlanGuide;
 
 namespace TextShell
 {
@@ -19,10 +22,23 @@ namespace TextShell
     {
         #region Properties
 
+        private object FDataContext;
+
         /// <summary>
         /// The view model (set by ViewModel&lt;TView&gt;).
         /// </summary>
-        public object DataContext { get; set; }
+        public object DataContext
+        {
+            get { return FDataContext; }
+            set
+            {
+                if (FDataContext != value)
+                {
+                    FDataContext = value;
+                    OnDataContextChanged();
+                }
+            }
+        }
 
         /// <summary>
         /// What a person sees as the view's title.
@@ -32,6 +48,13 @@ namespace TextShell
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Called when the DataContext changed (a view binding to its view model).
+        /// </summary>
+        protected virtual void OnDataContextChanged()
+        {
+        }
 
         /// <summary>
         /// Lines the view draws beyond its view model's properties (none by default).
@@ -105,7 +128,9 @@ namespace TextShell
     }
 
     /// <summary>
-    /// The plan guide list: toolbar, grid, query text, detail rows and the filter panel.
+    /// The plan guide list: toolbar, grid, query text, detail rows and the filter panel. Like the
+    /// WPF grid, it drops its selection when its rows are replaced or removed (another session, a
+    /// new list, dropped guides) and tells the data service so (no rows selected, no current one).
     /// </summary>
     [Export(typeof(IHomeView))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
@@ -115,6 +140,10 @@ namespace TextShell
 
         private readonly TTextShell FShell;
         private bool FFilterPanelShown;
+        private HomeViewModel FViewModel;
+        private IDataService FDataService;
+        private PGSession FSession;
+        private INotifyCollectionChanged FRows;
 
         #endregion
 
@@ -148,6 +177,122 @@ namespace TextShell
             FFilterPanelShown = false;
             FShell.WriteLine("filter panel: hidden");
         }
+
+        #region Grid Binding
+
+        protected override void OnDataContextChanged()
+        {
+            if (FViewModel != null)
+            {
+                FViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
+            FViewModel = DataContext as HomeViewModel;
+            if (FViewModel != null)
+            {
+                FViewModel.PropertyChanged += ViewModel_PropertyChanged;
+            }
+            WatchDataService(FViewModel == null ? null : FViewModel.DataService);
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "DataService")
+            {
+                WatchDataService(FViewModel.DataService);
+            }
+        }
+
+        private void WatchDataService(IDataService aDataService)
+        {
+            if (FDataService == aDataService)
+            {
+                return;
+            }
+            if (FDataService != null)
+            {
+                FDataService.PropertyChanged -= DataService_PropertyChanged;
+            }
+            FDataService = aDataService;
+            if (FDataService != null)
+            {
+                FDataService.PropertyChanged += DataService_PropertyChanged;
+            }
+            WatchSession(FDataService == null ? null : FDataService.CurrentSession);
+        }
+
+        private void DataService_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "CurrentSession")
+            {
+                WatchSession(FDataService.CurrentSession);
+                ClearSelection();
+            }
+        }
+
+        private void WatchSession(PGSession aSession)
+        {
+            if (FSession != null)
+            {
+                FSession.PropertyChanged -= Session_PropertyChanged;
+            }
+            FSession = aSession;
+            if (FSession != null)
+            {
+                FSession.PropertyChanged += Session_PropertyChanged;
+            }
+            WatchRows(FSession == null ? null : FSession.PlanGuides);
+        }
+
+        private void Session_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "PlanGuides")
+            {
+                WatchRows(FSession.PlanGuides);
+                ClearSelection();
+            }
+        }
+
+        private void WatchRows(INotifyCollectionChanged aRows)
+        {
+            if (FRows != null)
+            {
+                FRows.CollectionChanged -= Rows_CollectionChanged;
+            }
+            FRows = aRows;
+            if (FRows != null)
+            {
+                FRows.CollectionChanged += Rows_CollectionChanged;
+            }
+        }
+
+        private void Rows_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action != NotifyCollectionChangedAction.Add)
+            {
+                ClearSelection();
+            }
+        }
+
+        /// <summary>
+        /// The grid's selection is gone: no rows selected, no current row.
+        /// </summary>
+        private void ClearSelection()
+        {
+            if (FDataService == null)
+            {
+                return;
+            }
+            if (FDataService.SelectedPlanGuidesIndex != null && FDataService.SelectedPlanGuidesIndex.Count > 0)
+            {
+                FDataService.SelectedPlanGuidesIndex = new List<int>();
+            }
+            if (FDataService.CurrentPlanGuide != null)
+            {
+                FDataService.CurrentPlanGuide = null;
+            }
+        }
+
+        #endregion
     }
 
     /// <summary>
