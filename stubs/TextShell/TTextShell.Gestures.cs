@@ -29,7 +29,7 @@ namespace TextShell
         /// </summary>
         private static readonly string[] CGestures =
         {
-            "new                          New Session button (opens the connection dialog)",
+            "new                          New Session button (description view, else tab header)",
             "db NAME|-                    pick a database in the tab header list (- = the empty entry)",
             "tab N / close N              select / close session tab N (1 = first)",
             "list                         tabs, database, grid, filter text, status bar",
@@ -168,9 +168,10 @@ namespace TextShell
         {
             TabHeaderViewModel lTabHeader = TabHeaderViewModel;
             DescViewModel lDesc = ContentViewModel<DescViewModel>();
-            ICommand lCommand = lTabHeader != null && lTabHeader.NewSessionCommand != null ? lTabHeader.NewSessionCommand
-                              : lDesc != null ? lDesc.NewSessionCommand : null;
-            Execute("new", lCommand, null);
+            // The description view's [New Session] button while it is shown, else the tab header's.
+            ICommand lCommand = lDesc != null ? lDesc.NewSessionCommand
+                              : lTabHeader != null ? lTabHeader.NewSessionCommand : null;
+            Execute(lDesc != null ? "new (description view)" : "new (tab header)", lCommand, null);
         }
 
         private void GestureDatabase(string aName)
