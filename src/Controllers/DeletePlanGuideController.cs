@@ -137,9 +137,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 				// null or false returns false.
 				if(FDeletePlanGuideViewModel.Value.OpenCloseDataModel.WindowCloseResult == true)
 				{
-					// The backup name is returned even when IsBackUp is false, so callers must
-					// check backup intent some other way.
-					aBackupFileName = FDeletePlanGuideViewModel.Value.DefaultBackUpFullName;
+					// The backup name is returned only when IsBackUp is true (null: no backup file).
+					aBackupFileName = FDeletePlanGuideViewModel.Value.IsBackUp ? FDeletePlanGuideViewModel.Value.DefaultBackUpFullName : null;
 					if(FDeletePlanGuideViewModel.Value.IsBackUp)
 					{
 						TConnectionManager.SetParameterValue(TParaBase.SSParameterKey.LatestPlanGuideBackUpFolder, Path.GetDirectoryName(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName));

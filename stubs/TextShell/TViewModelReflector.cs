@@ -203,7 +203,7 @@ namespace TextShell
                 foreach (string lExtra in new[] { "Status", "Message" })
                 {
                     string lValue = lProperties.Where(p => p.Key == lExtra).Select(p => p.Value).FirstOrDefault();
-                    if (!string.IsNullOrEmpty(lValue) && lValue != "Null")
+                    if (!string.IsNullOrEmpty(lValue) && lValue != "Null" && lValue != "(none)")
                     {
                         lText += " | " + lValue;
                     }
