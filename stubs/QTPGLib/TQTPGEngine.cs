@@ -50,17 +50,6 @@ namespace QTPGLib
 
         #endregion Private Instance Variables
 
-        #region Constructors
-
-        /// <summary>
-        /// Initializes a new instance of the engine.
-        /// </summary>
-        public TQTPGEngine()
-        {
-        }
-
-        #endregion Constructors
-
         #region Public Methods
 
         /// <summary>
@@ -177,10 +166,10 @@ namespace QTPGLib
                 case ManagePlanGuideCommand.ExportPlanGuide:
                     return ExportPlanGuide(aSession);
                 case ManagePlanGuideCommand.ImportPlanGuide:
-                    ImportPlanGuide(aSession);
+                    AnswerCopyError(aSession, ImportPlanGuide(aSession));
                     return null;
                 case ManagePlanGuideCommand.PGMigrate:
-                    MigratePlanGuide(aSession);
+                    AnswerCopyError(aSession, MigratePlanGuide(aSession));
                     return null;
                 case ManagePlanGuideCommand.CreatePlanGuide:
                 case ManagePlanGuideCommand.CreatePlanGuideSQL:
@@ -203,20 +192,14 @@ namespace QTPGLib
         /// </summary>
         private string ConnectToDatabase(PGSession aSession)
         {
-            TStandInServer lServer = TSQLServerStandIn.FindServer(aSession.ConnectionProfile);
-            if (lServer == null)
+            TStandInDatabase lDatabase;
+            string lError = ServerDatabase(aSession.ConnectionProfile, aSession.Database, out lDatabase);
+            if (lError != null)
             {
-                return CannotConnect(aSession.ConnectionProfile);
-            }
-            string lDatabaseName = string.IsNullOrWhiteSpace(aSession.Database) ? lServer.CurrentDatabase : aSession.Database;
-            TStandInDatabase lDatabase = lServer.FindDatabase(lDatabaseName);
-            if (lDatabase == null)
-            {
-                return NoDatabase(lServer, lDatabaseName);
+                return lError;
             }
 
-            PGSession lSession = aSession.Clone();
-            lSession.PlanGuides.Clear();
+            PGSession lSession = ResultSession(aSession, new PlanGuide[0]);
             lSession.ID = Guid.NewGuid().ToString();
             lSession.Database = lDatabase.Name;
             lSession.Status = TSessionStatus.Normal;
@@ -236,9 +219,7 @@ namespace QTPGLib
             {
                 FSessions.Remove(aSession.ID);
             }
-            PGSession lSession = aSession.Clone();
-            lSession.PlanGuides.Clear();
-            AddResult(lSession);
+            AddResult(ResultSession(aSession, new PlanGuide[0]));
             return null;
         }
 
@@ -252,21 +233,15 @@ namespace QTPGLib
             {
                 return "The session is not connected.";
             }
-            TStandInServer lServer = TSQLServerStandIn.FindServer(lStored.ConnectionProfile);
-            if (lServer == null)
+            TStandInDatabase lDatabase;
+            string lError = ServerDatabase(lStored.ConnectionProfile, aSession.Database, out lDatabase);
+            if (lError != null)
             {
-                return CannotConnect(lStored.ConnectionProfile);
-            }
-            string lDatabaseName = string.IsNullOrWhiteSpace(aSession.Database) ? lServer.CurrentDatabase : aSession.Database;
-            TStandInDatabase lDatabase = lServer.FindDatabase(lDatabaseName);
-            if (lDatabase == null)
-            {
-                return NoDatabase(lServer, lDatabaseName);
+                return lError;
             }
             lStored.Database = lDatabase.Name;
 
-            PGSession lSession = aSession.Clone();
-            lSession.PlanGuides.Clear();
+            PGSession lSession = ResultSession(aSession, new PlanGuide[0]);
             lSession.Database = lDatabase.Name;
             AddResult(lSession);
             return null;
@@ -278,39 +253,28 @@ namespace QTPGLib
         /// </summary>
         private string GetSessionScript(PGSession aSession)
         {
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
+            return AnswerEachPlanGuide(aSession, false, (aDatabase, aSent, aStored) =>
             {
-                return lError;
-            }
-
-            List<PlanGuide> lResults = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                PlanGuide lResult = lSent.Clone();
-                TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                string lSchema = string.IsNullOrEmpty(lSent.ScopeObjectName) && lStored != null ? lStored.ScopeSchema : lSent.ScopeSchema;
-                string lObjectName = string.IsNullOrEmpty(lSent.ScopeObjectName) && lStored != null ? lStored.ScopeObjectName : lSent.ScopeObjectName;
-                TStandInObject lObject = lDatabase.FindObject(lSchema, lObjectName);
+                PlanGuide lResult = aSent.Clone();
+                string lSchema = string.IsNullOrEmpty(aSent.ScopeObjectName) && aStored != null ? aStored.ScopeSchema : aSent.ScopeSchema;
+                string lObjectName = string.IsNullOrEmpty(aSent.ScopeObjectName) && aStored != null ? aStored.ScopeObjectName : aSent.ScopeObjectName;
+                TStandInObject lObject = aDatabase.FindObject(lSchema, lObjectName);
                 if (string.IsNullOrWhiteSpace(lObjectName))
                 {
                     lResult.ScopeObjectScript = string.Empty;
-                    lResult.Message = "The plan guide '" + lSent.Name + "' has no scope object.";
+                    lResult.Message = "The plan guide '" + aSent.Name + "' has no scope object.";
                 }
                 else if (lObject == null)
                 {
                     lResult.ScopeObjectScript = string.Empty;
-                    lResult.Message = MissingObject(lSchema, lObjectName, lDatabase);
+                    lResult.Message = MissingObject(lSchema, lObjectName, aDatabase);
                 }
                 else
                 {
                     lResult.ScopeObjectScript = lObject.Definition;
                 }
-                lResults.Add(lResult);
-            }
-            AddResult(ResultSession(aSession, lResults));
-            return null;
+                return lResult;
+            });
         }
 
         #endregion Session Commands
@@ -337,31 +301,19 @@ namespace QTPGLib
         /// </summary>
         private string SetPlanGuidesEnable(PGSession aSession, bool aEnable)
         {
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
+            return AnswerEachPlanGuide(aSession, false, (aDatabase, aSent, aStored) =>
             {
-                return lError;
-            }
-
-            List<PlanGuide> lResults = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                if (lStored == null)
+                if (aStored == null)
                 {
-                    lResults.Add(NotFound(lSent, lDatabase));
-                    continue;
+                    return NotFound(aSent, aDatabase);
                 }
-                if (lStored.Enable != aEnable)
+                if (aStored.Enable != aEnable)
                 {
-                    lStored.Enable = aEnable;
-                    lStored.Modified = DateTime.Now;
+                    aStored.Enable = aEnable;
+                    aStored.Modified = DateTime.Now;
                 }
-                lResults.Add(ToPlanGuide(lStored));
-            }
-            AddResult(ResultSession(aSession, lResults));
-            return null;
+                return ToPlanGuide(aStored);
+            });
         }
 
         /// <summary>
@@ -371,37 +323,24 @@ namespace QTPGLib
         /// </summary>
         private string CheckPlanGuideValidity(PGSession aSession)
         {
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
+            return AnswerEachPlanGuide(aSession, false, (aDatabase, aSent, aStored) =>
             {
-                return lError;
-            }
-
-            List<PlanGuide> lResults = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                if (lStored == null)
+                if (aStored == null)
                 {
-                    PlanGuide lMissing = NotFound(lSent, lDatabase);
+                    PlanGuide lMissing = NotFound(aSent, aDatabase);
                     lMissing.IsValid = TPGBoolStatus.NO;
-                    lResults.Add(lMissing);
-                    continue;
+                    return lMissing;
                 }
-
-                string lWhy = InvalidReason(lDatabase, lStored);
-                PlanGuide lResult = ToPlanGuide(lStored);
+                string lWhy = InvalidReason(aDatabase, aStored);
+                PlanGuide lResult = ToPlanGuide(aStored);
                 lResult.IsValid = lWhy == null ? TPGBoolStatus.YES : TPGBoolStatus.NO;
                 if (lWhy != null)
                 {
                     lResult.Status = TPlanGuideStatus.Validate_Failed;
                     lResult.Message = lWhy;
                 }
-                lResults.Add(lResult);
-            }
-            AddResult(ResultSession(aSession, lResults));
-            return null;
+                return lResult;
+            });
         }
 
         /// <summary>
@@ -409,52 +348,20 @@ namespace QTPGLib
         /// </summary>
         private string DeletePlanGuides(PGSession aSession)
         {
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
+            return AnswerEachPlanGuide(aSession, true, (aDatabase, aSent, aStored) =>
             {
-                return lError;
-            }
-
-            if (!string.IsNullOrWhiteSpace(aSession.TargetFileName))
-            {
-                List<PlanGuide> lBackup = new List<PlanGuide>();
-                foreach (PlanGuide lSent in aSession.PlanGuides)
+                if (aStored == null)
                 {
-                    TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                    if (lStored != null)
-                    {
-                        lBackup.Add(ToPlanGuide(lStored));
-                    }
+                    PlanGuide lMissing = NotFound(aSent, aDatabase);
+                    lMissing.Status = TPlanGuideStatus.Deleted_Failed;
+                    return lMissing;
                 }
-                lError = WritePlanGuideFile(aSession.TargetFileName, FileSession(aSession, aSession.ConnectionProfile, lDatabase.Name, lBackup));
-                if (lError != null)
-                {
-                    return lError;
-                }
-            }
-
-            List<PlanGuide> lResults = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                PlanGuide lResult;
-                if (lStored == null)
-                {
-                    lResult = NotFound(lSent, lDatabase);
-                    lResult.Status = TPlanGuideStatus.Deleted_Failed;
-                }
-                else
-                {
-                    lResult = ToPlanGuide(lStored);
-                    lResult.ID = lSent.ID ?? lResult.ID;
-                    lResult.Status = TPlanGuideStatus.Deleted;
-                    lDatabase.RemovePlanGuide(lStored);
-                }
-                lResults.Add(lResult);
-            }
-            AddResult(ResultSession(aSession, lResults));
-            return null;
+                PlanGuide lResult = ToPlanGuide(aStored);
+                lResult.ID = aSent.ID ?? lResult.ID;
+                lResult.Status = TPlanGuideStatus.Deleted;
+                aDatabase.RemovePlanGuide(aStored);
+                return lResult;
+            });
         }
 
         /// <summary>
@@ -466,90 +373,8 @@ namespace QTPGLib
             {
                 return "No file to export the plan guides to was given.";
             }
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
-            {
-                return lError;
-            }
-
-            List<PlanGuide> lExported = new List<PlanGuide>();
-            List<PlanGuide> lResults = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                TStandInPlanGuide lStored = FindPlanGuide(lDatabase, lSent);
-                if (lStored == null)
-                {
-                    lResults.Add(NotFound(lSent, lDatabase));
-                    continue;
-                }
-                lExported.Add(ToPlanGuide(lStored));
-                lResults.Add(ToPlanGuide(lStored));
-            }
-            lError = WritePlanGuideFile(aSession.TargetFileName, FileSession(aSession, aSession.ConnectionProfile, lDatabase.Name, lExported));
-            if (lError != null)
-            {
-                return lError;
-            }
-            AddResult(ResultSession(aSession, lResults));
-            return null;
-        }
-
-        /// <summary>
-        /// Imports the guides of SourceFileName into the session's database.
-        /// </summary>
-        private void ImportPlanGuide(PGSession aSession)
-        {
-            TStandInDatabase lDatabase;
-            string lError = OpenDatabase(aSession, out lDatabase);
-            if (lError != null)
-            {
-                AddResult(ErrorSession(aSession, lError));
-                return;
-            }
-
-            List<PlanGuide> lIncoming;
-            lError = ReadPlanGuideFile(aSession.SourceFileName, out lIncoming);
-            if (lError != null)
-            {
-                AddResult(ErrorSession(aSession, lError));
-                return;
-            }
-            CopyPlanGuides(aSession, lIncoming, lDatabase, aSession.ConnectionProfile, aSession.BackupExistingPGs);
-        }
-
-        /// <summary>
-        /// Copies the session's guides (as the source server has them) into TargetConnectionProfile
-        /// / TargetDatabase (the target's current database when none is given). The results keep the
-        /// source IDs.
-        /// </summary>
-        private void MigratePlanGuide(PGSession aSession)
-        {
-            TStandInServer lTargetServer = TSQLServerStandIn.FindServer(aSession.TargetConnectionProfile);
-            if (lTargetServer == null)
-            {
-                AddResult(ErrorSession(aSession, CannotConnect(aSession.TargetConnectionProfile)));
-                return;
-            }
-            string lTargetName = string.IsNullOrWhiteSpace(aSession.TargetDatabase) ? lTargetServer.CurrentDatabase : aSession.TargetDatabase;
-            TStandInDatabase lTarget = lTargetServer.FindDatabase(lTargetName);
-            if (lTarget == null)
-            {
-                AddResult(ErrorSession(aSession, NoDatabase(lTargetServer, lTargetName)));
-                return;
-            }
-
-            TStandInDatabase lSource;
-            string lError = OpenDatabase(aSession, out lSource);
-            List<PlanGuide> lIncoming = new List<PlanGuide>();
-            foreach (PlanGuide lSent in aSession.PlanGuides)
-            {
-                TStandInPlanGuide lStored = lError == null ? FindPlanGuide(lSource, lSent) : null;
-                PlanGuide lGuide = lStored == null ? lSent.Clone() : ToPlanGuide(lStored);
-                lGuide.ID = lSent.ID ?? lGuide.ID;
-                lIncoming.Add(lGuide);
-            }
-            CopyPlanGuides(aSession, lIncoming, lTarget, aSession.TargetConnectionProfile, aSession.BackupExistingPGsForTarget);
+            return AnswerEachPlanGuide(aSession, true,
+                (aDatabase, aSent, aStored) => aStored == null ? NotFound(aSent, aDatabase) : ToPlanGuide(aStored));
         }
 
         /// <summary>
@@ -557,8 +382,37 @@ namespace QTPGLib
         /// </summary>
         private string CreatePlanGuides(PGSession aSession, bool aReplace)
         {
+            return AnswerEachPlanGuide(aSession, false, (aDatabase, aSent, aStored) =>
+            {
+                TStandInPlanGuide lCreated;
+                PlanGuide lResult = CreatePlanGuide(aDatabase, aSent, aReplace, out lCreated);
+                if (lCreated != null)
+                {
+                    lResult.ID = lCreated.ID.ToString(CultureInfo.InvariantCulture);
+                }
+                else if (lResult.Status == TPlanGuideStatus.Existing)
+                {
+                    lResult.ID = aDatabase.FindPlanGuide(aSent.Name).ID.ToString(CultureInfo.InvariantCulture);
+                }
+                return lResult;
+            });
+        }
+
+        /// <summary>
+        /// Opens the session's database and answers one guide per sent guide: what aAnswer makes of
+        /// the database, the sent guide and the stored guide it names (null when none). With
+        /// aWriteFile and a TargetFileName, the stored guides the session names are written there first.
+        /// </summary>
+        private string AnswerEachPlanGuide(PGSession aSession, bool aWriteFile, Func<TStandInDatabase, PlanGuide, TStandInPlanGuide, PlanGuide> aAnswer)
+        {
             TStandInDatabase lDatabase;
             string lError = OpenDatabase(aSession, out lDatabase);
+            if (lError == null && aWriteFile && !string.IsNullOrWhiteSpace(aSession.TargetFileName))
+            {
+                List<PlanGuide> lStored = aSession.PlanGuides.Select(g => FindPlanGuide(lDatabase, g)).Where(g => g != null)
+                    .Select(g => ToPlanGuide(g)).ToList();
+                lError = WritePlanGuideFile(aSession.TargetFileName, FileSession(aSession, aSession.ConnectionProfile, lDatabase.Name, lStored));
+            }
             if (lError != null)
             {
                 return lError;
@@ -567,17 +421,7 @@ namespace QTPGLib
             List<PlanGuide> lResults = new List<PlanGuide>();
             foreach (PlanGuide lSent in aSession.PlanGuides)
             {
-                TStandInPlanGuide lCreated;
-                PlanGuide lResult = CreatePlanGuide(lDatabase, lSent, aReplace, out lCreated);
-                if (lCreated != null)
-                {
-                    lResult.ID = lCreated.ID.ToString(CultureInfo.InvariantCulture);
-                }
-                else if (lResult.Status == TPlanGuideStatus.Existing)
-                {
-                    lResult.ID = lDatabase.FindPlanGuide(lSent.Name).ID.ToString(CultureInfo.InvariantCulture);
-                }
-                lResults.Add(lResult);
+                lResults.Add(aAnswer(lDatabase, lSent, FindPlanGuide(lDatabase, lSent)));
             }
             AddResult(ResultSession(aSession, lResults));
             return null;
@@ -588,11 +432,51 @@ namespace QTPGLib
         #region Copy (Import, Migrate)
 
         /// <summary>
+        /// Imports the guides of SourceFileName into the session's database; an error text when
+        /// the database or the file cannot be read.
+        /// </summary>
+        private string ImportPlanGuide(PGSession aSession)
+        {
+            TStandInDatabase lDatabase;
+            List<PlanGuide> lIncoming = null;
+            string lError = OpenDatabase(aSession, out lDatabase) ?? ReadPlanGuideFile(aSession.SourceFileName, out lIncoming);
+            return lError ?? CopyPlanGuides(aSession, lIncoming, lDatabase, aSession.ConnectionProfile, aSession.BackupExistingPGs);
+        }
+
+        /// <summary>
+        /// Copies the session's guides (as the source server has them) into TargetConnectionProfile
+        /// / TargetDatabase (the target's current database when none is given). The results keep the
+        /// source IDs. An error text when the target cannot be opened.
+        /// </summary>
+        private string MigratePlanGuide(PGSession aSession)
+        {
+            TStandInDatabase lTarget;
+            string lError = ServerDatabase(aSession.TargetConnectionProfile, aSession.TargetDatabase, out lTarget);
+            if (lError != null)
+            {
+                return lError;
+            }
+
+            TStandInDatabase lSource;
+            lError = OpenDatabase(aSession, out lSource);
+            List<PlanGuide> lIncoming = new List<PlanGuide>();
+            foreach (PlanGuide lSent in aSession.PlanGuides)
+            {
+                TStandInPlanGuide lStored = lError == null ? FindPlanGuide(lSource, lSent) : null;
+                PlanGuide lGuide = lStored == null ? lSent.Clone() : ToPlanGuide(lStored);
+                lGuide.ID = lSent.ID ?? lGuide.ID;
+                lIncoming.Add(lGuide);
+            }
+            return CopyPlanGuides(aSession, lIncoming, lTarget, aSession.TargetConnectionProfile, aSession.BackupExistingPGsForTarget);
+        }
+
+        /// <summary>
         /// Backs up the target's guides that share a name with an incoming one (when a backup file
         /// is given), reports the count, then creates each incoming guide and reports it: Created,
-        /// Replaced (OverWrite), Existing (Skip) or Created_Failed.
+        /// Replaced (OverWrite), Existing (Skip) or Created_Failed. An error text when the backup
+        /// cannot be written.
         /// </summary>
-        private void CopyPlanGuides(PGSession aSession, List<PlanGuide> aIncoming, TStandInDatabase aTarget,
+        private string CopyPlanGuides(PGSession aSession, List<PlanGuide> aIncoming, TStandInDatabase aTarget,
             string aTargetProfile, string aBackupFile)
         {
             int lBackup = 0;
@@ -605,8 +489,7 @@ namespace QTPGLib
                 string lError = WritePlanGuideFile(aBackupFile, FileSession(aSession, aTargetProfile, aTarget.Name, lExisting));
                 if (lError != null)
                 {
-                    AddResult(ErrorSession(aSession, lError));
-                    return;
+                    return lError;
                 }
                 lBackup = lExisting.Count;
             }
@@ -626,6 +509,22 @@ namespace QTPGLib
                 PGSession lSession = ResultSession(aSession, new PlanGuide[] { lResult });
                 lSession.TotalPlanGuides = aIncoming.Count;
                 lSession.Backup = lBackup;
+                AddResult(lSession);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Answers an import or migrate that failed (aError set) with a session with no guides,
+        /// Status Error and the error text.
+        /// </summary>
+        private void AnswerCopyError(PGSession aSession, string aError)
+        {
+            if (aError != null)
+            {
+                PGSession lSession = ResultSession(aSession, new PlanGuide[0]);
+                lSession.Status = TSessionStatus.Error;
+                lSession.ErrorMessage = aError;
                 AddResult(lSession);
             }
         }
@@ -692,26 +591,29 @@ namespace QTPGLib
         /// </summary>
         private static string OpenDatabase(PGSession aSession, out TStandInDatabase aDatabase)
         {
-            aDatabase = null;
             PGSession lStored;
-            string lProfile = aSession.ConnectionProfile;
-            string lDatabaseName = aSession.Database;
             if (aSession.ID != null && FSessions.TryGetValue(aSession.ID, out lStored))
             {
-                lProfile = lStored.ConnectionProfile;
-                lDatabaseName = lStored.Database;
+                return ServerDatabase(lStored.ConnectionProfile, lStored.Database, out aDatabase);
             }
-            TStandInServer lServer = TSQLServerStandIn.FindServer(lProfile);
+            return ServerDatabase(aSession.ConnectionProfile, aSession.Database, out aDatabase);
+        }
+
+        /// <summary>
+        /// The database of the server aProfile names (the server's current one when aDatabaseName
+        /// is empty); an error text when the server cannot be connected or has no such database.
+        /// </summary>
+        private static string ServerDatabase(string aProfile, string aDatabaseName, out TStandInDatabase aDatabase)
+        {
+            aDatabase = null;
+            TStandInServer lServer = TSQLServerStandIn.FindServer(aProfile);
             if (lServer == null)
             {
-                return CannotConnect(lProfile);
+                return "Cannot connect to the server of '" + aProfile + "'.";
             }
-            if (string.IsNullOrWhiteSpace(lDatabaseName))
-            {
-                lDatabaseName = lServer.CurrentDatabase;
-            }
-            aDatabase = lServer.FindDatabase(lDatabaseName);
-            return aDatabase == null ? NoDatabase(lServer, lDatabaseName) : null;
+            string lName = string.IsNullOrWhiteSpace(aDatabaseName) ? lServer.CurrentDatabase : aDatabaseName;
+            aDatabase = lServer.FindDatabase(lName);
+            return aDatabase == null ? "The database '" + lName + "' does not exist on server " + lServer.Name + "." : null;
         }
 
         /// <summary>
@@ -817,17 +719,6 @@ namespace QTPGLib
         }
 
         /// <summary>
-        /// A reply session with no guides, Status Error and the error text.
-        /// </summary>
-        private static PGSession ErrorSession(PGSession aSession, string aError)
-        {
-            PGSession lSession = ResultSession(aSession, new PlanGuide[0]);
-            lSession.Status = TSessionStatus.Error;
-            lSession.ErrorMessage = aError;
-            return lSession;
-        }
-
-        /// <summary>
         /// The session a .qsosspg file holds: the source connection and database and the guides.
         /// </summary>
         private static PGSession FileSession(PGSession aSession, string aProfile, string aDatabase, List<PlanGuide> aPlanGuides)
@@ -852,9 +743,7 @@ namespace QTPGLib
         {
             try
             {
-                ObservableCollection<PGSession> lSessions = new ObservableCollection<PGSession>();
-                lSessions.Add(aSession);
-                File.WriteAllText(aFileName, ManagePlanGuideXML.Write(lSessions));
+                File.WriteAllText(aFileName, ManagePlanGuideXML.Write(new ObservableCollection<PGSession> { aSession }));
                 return null;
             }
             catch (Exception ex)
@@ -892,16 +781,6 @@ namespace QTPGLib
             return null;
         }
 
-        private static string CannotConnect(string aConnectionProfile)
-        {
-            return "Cannot connect to the server of '" + aConnectionProfile + "'.";
-        }
-
-        private static string NoDatabase(TStandInServer aServer, string aDatabase)
-        {
-            return "The database '" + aDatabase + "' does not exist on server " + aServer.Name + ".";
-        }
-
         private static string MissingObject(string aSchema, string aName, TStandInDatabase aDatabase)
         {
             return "The scope object " + ObjectName(aSchema, aName) + " does not exist in database '" + aDatabase.Name + "'.";
@@ -921,9 +800,7 @@ namespace QTPGLib
         /// </summary>
         private void AddResult(PGSession aSession)
         {
-            ObservableCollection<PGSession> lSessions = new ObservableCollection<PGSession>();
-            lSessions.Add(aSession);
-            FReplies.Add("<Message Type=\"" + C_Result + "\">" + ManagePlanGuideXML.Write(lSessions) + "</Message>");
+            FReplies.Add("<Message Type=\"" + C_Result + "\">" + ManagePlanGuideXML.Write(new ObservableCollection<PGSession> { aSession }) + "</Message>");
         }
 
         /// <summary>

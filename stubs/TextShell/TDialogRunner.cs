@@ -2,7 +2,6 @@
 // as text and reads the person's lines until OK or cancel/close.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
 using Torritix.Tuning.Common.Applications.DataModels;

@@ -94,13 +94,8 @@ namespace TextShell
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TModuleTabService : ITabService
     {
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TModuleTabService(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public ITabItem AddTabItem(string aHeader, DTabShowAction aSelectedAction, Action aUnselectedAction, int aOrder, object aModule, bool aIsEnabled, string aToolTip)
         {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Data.Common;
 using System.Linq;
 using Torritix.Tuning.SQLSvr.Applications.Common.Interfaces;
 using Torritix.Tuning.SQLSvr.Applications.Common.Views;
@@ -25,19 +24,11 @@ namespace TextShell
     {
         #region Fields
 
-        private readonly TTextShell FShell;
-        private readonly IConnectionProcService FConnectionProc;
+        [Import]
+        private TTextShell FShell;
 
-        #endregion
-
-        #region Ctor
-
-        [ImportingConstructor]
-        public TSelectConnectionView(TTextShell aShell, IConnectionProcService aConnectionProc)
-        {
-            FShell = aShell;
-            FConnectionProc = aConnectionProc;
-        }
+        [Import]
+        private IConnectionProcService FConnectionProc;
 
         #endregion
 
@@ -148,21 +139,7 @@ namespace TextShell
         public string ReverseConnectionString(string aConnectionProfile)
         {
             string lServer = TSQLServerStandIn.ServerNameOf(aConnectionProfile) ?? aConnectionProfile ?? string.Empty;
-            string lUser = null;
-            try
-            {
-                DbConnectionStringBuilder lBuilder = new DbConnectionStringBuilder();
-                lBuilder.ConnectionString = aConnectionProfile;
-                object lValue;
-                if (lBuilder.TryGetValue("User", out lValue) || lBuilder.TryGetValue("User ID", out lValue) || lBuilder.TryGetValue("UID", out lValue))
-                {
-                    lUser = Convert.ToString(lValue);
-                }
-            }
-            catch (ArgumentException)
-            {
-                // not a connection string: shown as it is
-            }
+            string lUser = TSQLServerStandIn.ConnectionValue(aConnectionProfile, "User", "User ID", "UID");
             return string.IsNullOrEmpty(lUser) ? lServer : lServer + " (" + lUser + ")";
         }
     }

@@ -22,13 +22,8 @@ namespace TextShell
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TShellService : IShellService
     {
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TShellService(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public object ShellView
         {
@@ -65,13 +60,8 @@ namespace TextShell
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TShowMessageService : IShowMessageService
     {
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TShowMessageService(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public void ShowError(object aOwner, string aMessage)
         {
@@ -101,13 +91,8 @@ namespace TextShell
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TDialogService : IDialogService
     {
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TDialogService(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public bool? ShowDialog(IView aOwner, object aViewModel)
         {
@@ -130,25 +115,20 @@ namespace TextShell
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TFileDialogService : IFileDialogService
     {
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TFileDialogService(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public FileDialogResult ShowOpenFileDialog(IEnumerable<FileType> aFileTypes, FileType aDefaultFileType, string aDefaultFileName)
         {
-            return Show("Open", aFileTypes, aDefaultFileType, aDefaultFileName);
+            return Show("Open", aFileTypes, aDefaultFileName);
         }
 
         public FileDialogResult ShowSaveFileDialog(IEnumerable<FileType> aFileTypes, FileType aDefaultFileType, string aDefaultFileName)
         {
-            return Show("Save", aFileTypes, aDefaultFileType, aDefaultFileName);
+            return Show("Save", aFileTypes, aDefaultFileName);
         }
 
-        private FileDialogResult Show(string aKind, IEnumerable<FileType> aFileTypes, FileType aDefaultFileType, string aDefaultFileName)
+        private FileDialogResult Show(string aKind, IEnumerable<FileType> aFileTypes, string aDefaultFileName)
         {
             string lTypes = aFileTypes == null ? string.Empty
                 : string.Join(", ", aFileTypes.Select(t => t.Description + " (*" + t.FileExtension + ")"));
@@ -160,13 +140,7 @@ namespace TextShell
                 FShell.WriteLine("  cancelled");
                 return new FileDialogResult();
             }
-            string lName = lLine.Trim();
-            FileType lType = aDefaultFileType;
-            if (aFileTypes != null)
-            {
-                lType = aFileTypes.FirstOrDefault(t => lName.EndsWith(t.FileExtension, StringComparison.OrdinalIgnoreCase)) ?? aDefaultFileType;
-            }
-            return new FileDialogResult(lName, lType);
+            return new FileDialogResult(lLine.Trim());
         }
     }
 
@@ -210,33 +184,18 @@ namespace TextShell
     }
 
     /// <summary>
-    /// The wait cursor: counted, not shown (a text shell has no cursor to change).
+    /// The wait cursor: not shown (a text shell has no cursor to change).
     /// </summary>
     [Export(typeof(ISynchroniseCursorService))]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public class TSynchroniseCursorService : ISynchroniseCursorService
     {
-        private int FWaitCount;
-
-        /// <summary>
-        /// True while the wait cursor is shown.
-        /// </summary>
-        public bool IsWaiting
-        {
-            get { return FWaitCount > 0; }
-        }
-
         public void ShowWaitCursor(bool aImmediately)
         {
-            FWaitCount++;
         }
 
         public void HideWaitCursor()
         {
-            if (FWaitCount > 0)
-            {
-                FWaitCount--;
-            }
         }
     }
 
@@ -253,13 +212,8 @@ namespace TextShell
         /// </summary>
         private static readonly char[] CInvalidNameChars = "<>:\"|?*/\\".ToCharArray().Concat(Path.GetInvalidFileNameChars()).Distinct().ToArray();
 
-        private readonly TTextShell FShell;
-
-        [ImportingConstructor]
-        public TFileHelper(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
+        [Import]
+        private TTextShell FShell;
 
         public PathValidateResult CheckDirectoryAndFileNameInvalid(string aPath, CheckDirectory aCheck, object aOwner, out string aMessage)
         {

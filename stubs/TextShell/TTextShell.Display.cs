@@ -1,6 +1,5 @@
 // Stand-in for what the WPF shell window draws: its content area, the module's main view (tab header
 // and content), the status bar and message boxes, written as text when they change.
-using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;

@@ -79,15 +79,6 @@ namespace TextShell
         #region Properties
 
         /// <summary>
-        /// The reader the person's lines come from.
-        /// </summary>
-        public TextReader In
-        {
-            get { return FIn; }
-            set { FIn = value ?? TextReader.Null; FEndOfInput = false; }
-        }
-
-        /// <summary>
         /// The writer for what the person sees.
         /// </summary>
         public TextWriter Out
@@ -122,14 +113,6 @@ namespace TextShell
             get { return FClosed; }
         }
 
-        /// <summary>
-        /// True once the reader has no more lines.
-        /// </summary>
-        public bool EndOfInput
-        {
-            get { return FEndOfInput; }
-        }
-
         #endregion
 
         #region Public Methods
@@ -158,7 +141,8 @@ namespace TextShell
         /// </summary>
         public bool Run(TextReader aIn, TextWriter aOut, bool aQuitAtEnd)
         {
-            In = aIn;
+            FIn = aIn ?? TextReader.Null;
+            FEndOfInput = false;
             Out = aOut;
             while (!FClosed)
             {

@@ -127,20 +127,6 @@ namespace TextShell
         }
 
         /// <summary>
-        /// Finds the command property aName (dialog first, then child views); null when none.
-        /// </summary>
-        public static ICommand FindCommand(object aViewModel, string aName)
-        {
-            object lOwner;
-            PropertyInfo lProperty = FindProperty(aViewModel, aName, out lOwner);
-            if (lProperty == null || !typeof(ICommand).IsAssignableFrom(lProperty.PropertyType))
-            {
-                return null;
-            }
-            return lProperty.GetValue(lOwner, null) as ICommand;
-        }
-
-        /// <summary>
         /// Reads a bool property (e.g. IsOkEnable / IsOKEnable) when the view model has one.
         /// </summary>
         public static bool? GetBool(object aViewModel, params string[] aNames)

@@ -138,7 +138,9 @@ namespace TextShell
     {
         #region Fields
 
-        private readonly TTextShell FShell;
+        [Import]
+        private TTextShell FShell;
+
         private bool FFilterPanelShown;
         private HomeViewModel FViewModel;
         private IDataService FDataService;
@@ -146,12 +148,6 @@ namespace TextShell
         private INotifyCollectionChanged FRows;
 
         #endregion
-
-        [ImportingConstructor]
-        public THomeView(TTextShell aShell)
-        {
-            FShell = aShell;
-        }
 
         public override string Title
         {

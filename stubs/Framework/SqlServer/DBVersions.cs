@@ -19,8 +19,6 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
 
         SQL2000,
 
-        SQL2005,
-
         SQL2008,
 
         /// <summary>

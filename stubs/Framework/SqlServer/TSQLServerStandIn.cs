@@ -63,16 +63,9 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
             set
             {
                 FFolder = value;
-                Reload();
+                FServers = null;
+                EnsureLoaded();
             }
-        }
-
-        /// <summary>
-        /// The servers, in name order.
-        /// </summary>
-        public static IList<TStandInServer> Servers
-        {
-            get { return EnsureLoaded().Values.OrderBy(s => s.Name, StringComparer.OrdinalIgnoreCase).ToList(); }
         }
 
         /// <summary>
@@ -80,21 +73,12 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
         /// </summary>
         public static IList<string> ServerNames
         {
-            get { return Servers.Select(s => s.Name).ToList(); }
+            get { return EnsureLoaded().Keys.OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList(); }
         }
 
         #endregion Public Static Properties
 
         #region Public Static Methods
-
-        /// <summary>
-        /// Reads the servers again from <see cref="Folder"/>, dropping every in-memory change.
-        /// </summary>
-        public static void Reload()
-        {
-            FServers = null;
-            EnsureLoaded();
-        }
 
         /// <summary>
         /// The server a connection profile names ("Server=SRV1;User=sa"), or null when it has no
@@ -158,14 +142,29 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
             {
                 return aConnectionProfile.Trim();
             }
+            string lServer = ConnectionValue(aConnectionProfile, "Server", "Data Source");
+            return lServer == null ? null : lServer.Trim();
+        }
+
+        /// <summary>
+        /// The value of the first of aKeys a connection profile has, or null (also when the
+        /// profile is not a connection string).
+        /// </summary>
+        /// <param name="aConnectionProfile">The connection profile.</param>
+        /// <param name="aKeys">The keys, e.g. User, User ID.</param>
+        public static string ConnectionValue(string aConnectionProfile, params string[] aKeys)
+        {
             try
             {
                 DbConnectionStringBuilder lBuilder = new DbConnectionStringBuilder();
                 lBuilder.ConnectionString = aConnectionProfile;
                 object lValue;
-                if (lBuilder.TryGetValue("Server", out lValue) || lBuilder.TryGetValue("Data Source", out lValue))
+                foreach (string lKey in aKeys)
                 {
-                    return Convert.ToString(lValue).Trim();
+                    if (lBuilder.TryGetValue(lKey, out lValue))
+                    {
+                        return Convert.ToString(lValue);
+                    }
                 }
             }
             catch (ArgumentException)

@@ -39,14 +39,6 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
         public string CurrentDatabase { get; set; }
 
         /// <summary>
-        /// The databases, in file order.
-        /// </summary>
-        public List<TStandInDatabase> Databases
-        {
-            get { return FDatabases; }
-        }
-
-        /// <summary>
         /// The database names, in file order.
         /// </summary>
         public List<string> DatabaseNames
@@ -144,14 +136,6 @@ namespace Torritix.Tuning.SQLSvr.ConnectionPoolWrapper
         /// The database name.
         /// </summary>
         public string Name { get; set; }
-
-        /// <summary>
-        /// The objects (procedures, functions, triggers) with their definitions.
-        /// </summary>
-        public List<TStandInObject> Objects
-        {
-            get { return FObjects; }
-        }
 
         /// <summary>
         /// The plan guides, in ID order of creation. Change them through AddPlanGuide /

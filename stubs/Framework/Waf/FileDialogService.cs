@@ -41,7 +41,6 @@ namespace System.Waf.Applications.Services
         #region Fields
 
         private readonly string FFileName;
-        private readonly FileType FSelectedFileType;
 
         #endregion
 
@@ -55,20 +54,14 @@ namespace System.Waf.Applications.Services
         /// <summary>
         /// A dialog that returned aFileName.
         /// </summary>
-        public FileDialogResult(string aFileName, FileType aSelectedFileType)
+        public FileDialogResult(string aFileName)
         {
             FFileName = aFileName;
-            FSelectedFileType = aSelectedFileType;
         }
 
         public string FileName
         {
             get { return FFileName; }
-        }
-
-        public FileType SelectedFileType
-        {
-            get { return FSelectedFileType; }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 // Stand-in for the WPF Application Framework's (WAF) Model and DataModel base classes: change
 // notification by property name and by property lambda.
-using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
 

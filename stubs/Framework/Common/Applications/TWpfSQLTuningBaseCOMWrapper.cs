@@ -24,8 +24,6 @@ namespace Torritix.Tuning.Common.Applications
         /// </summary>
         protected string FPathedEngine;
 
-        protected readonly CompositionContainer FContainer;
-
         private object FEngine;
         private MethodInfo FExecute;
 
@@ -33,23 +31,9 @@ namespace Torritix.Tuning.Common.Applications
 
         protected TWpfSQLTuningBaseCOMWrapper(CompositionContainer aContainer)
         {
-            FContainer = aContainer;
         }
 
         #region Methods
-
-        /// <summary>
-        /// The assembly name in a Windows or Unix engine path: the file name without ".dll".
-        /// </summary>
-        public static string EngineName(string aPathedEngine)
-        {
-            string lName = (aPathedEngine ?? string.Empty).Split('\\', '/').Last();
-            if (lName.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
-            {
-                lName = lName.Substring(0, lName.Length - 4);
-            }
-            return lName;
-        }
 
         public override List<string> Execute(string aCommandXML)
         {
@@ -74,7 +58,12 @@ namespace Torritix.Tuning.Common.Applications
 
         private void LoadEngine()
         {
-            string lName = EngineName(FPathedEngine);
+            // The assembly name in a Windows or Unix engine path: the file name without ".dll".
+            string lName = (FPathedEngine ?? string.Empty).Split('\\', '/').Last();
+            if (lName.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
+            {
+                lName = lName.Substring(0, lName.Length - 4);
+            }
             if (string.IsNullOrEmpty(lName))
             {
                 throw new InvalidOperationException("No engine is named (FPathedEngine is empty).");

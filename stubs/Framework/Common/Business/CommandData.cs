@@ -31,8 +31,6 @@ namespace Torritix.Tuning.Common.Business
     {
         TCommand Command { get; set; }
 
-        object CommandData { get; set; }
-
         object SendBackData { get; set; }
 
         IProgressNotification CommandProgress { get; set; }

@@ -1,7 +1,6 @@
 // Stand-in for the suite framework's concurrency rules: which actions may not start while which
 // others run on the same keys (e.g. a session's ID).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Torritix.Tuning.Common.Business.Concurrent
 {
@@ -32,7 +31,6 @@ namespace Torritix.Tuning.Common.Business.Concurrent
 
         private sealed class TRule
         {
-            public readonly List<object> ExactlyBlockedBy = new List<object>();
             public readonly List<object> BlockedBy = new List<object>();
             public readonly List<object> Blocks = new List<object>();
         }
@@ -53,17 +51,13 @@ namespace Torritix.Tuning.Common.Business.Concurrent
         #region Rules
 
         /// <summary>
-        /// Adds to aAction's rule: it may not start while an action of aExactlyBlockedBy runs on
-        /// exactly the same keys, nor while an action of aBlockedBy runs on one of its keys; and
-        /// while aAction runs, the actions of aBlocks may not start on its keys. Null lists add nothing.
+        /// Adds to aAction's rule: it may not start while an action of aBlockedBy runs on one of its
+        /// keys; and while aAction runs, the actions of aBlocks may not start on its keys. Null lists
+        /// add nothing (the module passes no aExactlyBlockedBy list).
         /// </summary>
         public void AddConcurrentRule(object aAction, IEnumerable<object> aExactlyBlockedBy, IEnumerable<object> aBlockedBy, IEnumerable<object> aBlocks)
         {
             TRule lRule = GetRule(aAction, true);
-            if (aExactlyBlockedBy != null)
-            {
-                lRule.ExactlyBlockedBy.AddRange(aExactlyBlockedBy);
-            }
             if (aBlockedBy != null)
             {
                 lRule.BlockedBy.AddRange(aBlockedBy);
@@ -122,19 +116,6 @@ namespace Torritix.Tuning.Common.Business.Concurrent
         {
             HashSet<string> lKeys = new HashSet<string>(aKeys);
             TRule lRule = GetRule(aAction, false);
-
-            if (lRule != null && lRule.ExactlyBlockedBy.Count > 0)
-            {
-                foreach (object lRunningAction in FRunning.Select(r => r.Value).Distinct())
-                {
-                    if (lRule.ExactlyBlockedBy.Contains(lRunningAction)
-                        && lKeys.SetEquals(FRunning.Where(r => Equals(r.Value, lRunningAction)).Select(r => r.Key)))
-                    {
-                        return ConcurrentSearchingRtn.NotAllowedExactlyConcurrent;
-                    }
-                }
-            }
-
             foreach (KeyValuePair<string, object> lRunning in FRunning)
             {
                 if (!lKeys.Contains(lRunning.Key))

@@ -37,7 +37,7 @@ namespace Torritix.Tuning.Common.Business.StatusBar
     /// <summary>
     /// Identifies a progress entry (e.g. a session's ID). Equal when the texts are equal.
     /// </summary>
-    public sealed class ProgressKey : IEquatable<ProgressKey>
+    public sealed class ProgressKey
     {
         private readonly string FKey;
 
@@ -54,11 +54,6 @@ namespace Torritix.Tuning.Common.Business.StatusBar
             return new ProgressKey(aKey);
         }
 
-        public string Key
-        {
-            get { return FKey; }
-        }
-
         /// <summary>
         /// True when this key is aPrefix or begins with it.
         /// </summary>
@@ -70,21 +65,6 @@ namespace Torritix.Tuning.Common.Business.StatusBar
         public bool Equals(ProgressKey aOther)
         {
             return aOther != null && aOther.FKey == FKey;
-        }
-
-        public override bool Equals(object aOther)
-        {
-            return Equals(aOther as ProgressKey);
-        }
-
-        public override int GetHashCode()
-        {
-            return FKey.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return FKey;
         }
     }
 }

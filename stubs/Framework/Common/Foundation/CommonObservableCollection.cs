@@ -1,5 +1,4 @@
 // Stand-in for the suite framework's observable collection that batches removals.
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
@@ -13,15 +12,6 @@ namespace Torritix.Tuning.Common.Foundation.Utils
     {
         private int FDeleteDepth;
         private bool FDeletedInBatch;
-
-        public CommonObservableCollection()
-        {
-        }
-
-        public CommonObservableCollection(IEnumerable<T> aItems)
-            : base(aItems)
-        {
-        }
 
         public void BeginDelete()
         {

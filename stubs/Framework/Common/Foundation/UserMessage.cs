@@ -17,29 +17,17 @@ namespace Torritix.Tuning.Common.Foundation
         #region Fields
 
         private readonly string FMessage;
-        private readonly MsgCategory FCategory;
 
         #endregion
 
         public UserMessage(string aMessage, MsgCategory aCategory)
         {
             FMessage = aMessage;
-            FCategory = aCategory;
         }
 
         public string Message
         {
             get { return FMessage; }
-        }
-
-        public MsgCategory Category
-        {
-            get { return FCategory; }
-        }
-
-        public override string ToString()
-        {
-            return FMessage;
         }
     }
 }

@@ -80,8 +80,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.Common.DataModels
         public SendToOptimizeToolBarDataModel(ICommand aSendToSQLRewriteCommand, ICommand aSendToPlanControlCommand)
             : base(aSendToSQLRewriteCommand, aSendToPlanControlCommand)
         {
-            Name = "SendToOptimizeToolBar";
-            DisplayName = "Send To";
         }
     }
 
@@ -93,8 +91,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.Common.DataModels
         public SendToOptimzePopupMenuDataModel(ICommand aSendToSQLRewriteCommand, ICommand aSendToPlanControlCommand)
             : base(aSendToSQLRewriteCommand, aSendToPlanControlCommand)
         {
-            Name = "SendToOptimizePopupMenu";
-            DisplayName = "Send To";
         }
     }
 }

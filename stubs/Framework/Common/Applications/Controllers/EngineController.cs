@@ -23,10 +23,7 @@ namespace Torritix.Tuning.Common.Applications.Controllers
     public enum TGetXMLType
     {
         /// <summary>The command's own XML.</summary>
-        Command,
-
-        /// <summary>The XML of the pre-processing step ProcessGetPreProcInfo named.</summary>
-        PreProcessing
+        Command
     }
 
     /// <summary>
@@ -52,7 +49,6 @@ namespace Torritix.Tuning.Common.Applications.Controllers
             public EngineController Owner;
             public object Command;
             public object Message;
-            public bool UsePreProcessing;
         }
 
         #endregion
@@ -144,9 +140,8 @@ namespace Torritix.Tuning.Common.Applications.Controllers
 
         /// <summary>
         /// Queues one work item per connection (command and message i for connection i, the last
-        /// ones for further connections). When it runs: the pre-processing step (if
-        /// aUsePreProcessing), then ProcessGetXML, the engine, ProcessEngineRequest for each reply,
-        /// ProcessOnCompleteHandle.
+        /// ones for further connections). When it runs: ProcessGetXML, the engine,
+        /// ProcessEngineRequest for each reply, ProcessOnCompleteHandle.
         /// </summary>
         protected void ExecuteInDispatcher(string[] aConnections, object[] aCommands, object[] aMessages, bool aUsePreProcessing)
         {
@@ -167,7 +162,6 @@ namespace Torritix.Tuning.Common.Applications.Controllers
                     lItem.Owner = this;
                     lItem.Command = aCommands[Math.Min(i, aCommands.Length - 1)];
                     lItem.Message = aMessages == null || aMessages.Length == 0 ? null : aMessages[Math.Min(i, aMessages.Length - 1)];
-                    lItem.UsePreProcessing = aUsePreProcessing;
                     FQueue.Add(lItem);
                 }
             }
@@ -177,23 +171,7 @@ namespace Torritix.Tuning.Common.Applications.Controllers
         {
             object lCommand = aItem.Command;
             object lMessage = aItem.Message;
-
-            if (aItem.UsePreProcessing)
-            {
-                object lPreCommand;
-                object lPreMessage;
-                ProcessGetPreProcInfo(lCommand, lMessage, out lPreCommand, out lPreMessage);
-                if (lPreCommand != null || lPreMessage != null)
-                {
-                    lPreCommand = lPreCommand ?? lCommand;
-                    lPreMessage = lPreMessage ?? lMessage;
-                    List<string> lPreReplies = RunInEngine(lPreCommand, ProcessGetXML(lPreCommand, lPreMessage, TGetXMLType.PreProcessing));
-                    ProcessHandlePrePrcess(lCommand, lMessage, lPreReplies);
-                }
-            }
-
-            List<string> lReplies = RunInEngine(lCommand, ProcessGetXML(lCommand, lMessage, TGetXMLType.Command));
-            ProcessUsageStatisticsCollection(lCommand, lMessage);
+            List<string> lReplies = ExecuteInEngine(lCommand, lMessage, ProcessGetXML(lCommand, lMessage, TGetXMLType.Command));
             foreach (string lReply in lReplies)
             {
                 ProcessEngineRequest(lCommand, lMessage, lReply);
@@ -217,13 +195,6 @@ namespace Torritix.Tuning.Common.Applications.Controllers
             {
                 throw new ObjectDisposedException(GetType().Name);
             }
-            List<string> lReplies = RunInEngine(aCommand, aXML);
-            ProcessUsageStatisticsCollection(aCommand, aMessage);
-            return lReplies;
-        }
-
-        private List<string> RunInEngine(object aCommand, string aXML)
-        {
             TSQLTuningBaseCOMWrapper[] lEngines = ProcessCreateActualCOM();
             if (lEngines == null || lEngines.Length == 0)
             {
@@ -234,7 +205,9 @@ namespace Torritix.Tuning.Common.Applications.Controllers
             {
                 throw new InvalidOperationException("No engine at index " + lIndex + ".");
             }
-            return lEngines[lIndex].Execute(aXML) ?? new List<string>();
+            List<string> lReplies = lEngines[lIndex].Execute(aXML) ?? new List<string>();
+            ProcessUsageStatisticsCollection(aCommand, aMessage);
+            return lReplies;
         }
 
         #endregion
@@ -265,7 +238,7 @@ namespace Torritix.Tuning.Common.Applications.Controllers
         /// <summary>Asks to pause queued work.</summary>
         public abstract void ProcessPauseRequest(object aCommand, object aMessage, object aDispatcherList);
 
-        /// <summary>Called with the commands of queued work dropped when the controller is disposed.</summary>
+        /// <summary>Handles aborted queued work.</summary>
         public abstract void ProcessAbortHandle(object aDispatcherList);
 
         /// <summary>The dispatcher queue a command goes to.</summary>
@@ -297,32 +270,14 @@ namespace Torritix.Tuning.Common.Applications.Controllers
         }
 
         /// <summary>
-        /// Drops this controller's queued work (handing its commands to ProcessAbortHandle); the
-        /// controller takes no work afterwards.
+        /// Drops this controller's queued work; the controller takes no work afterwards.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (FDisposed)
-            {
-                return;
-            }
             FDisposed = true;
-
-            List<object> lDropped = new List<object>();
             lock (FQueueLock)
             {
-                for (int i = FQueue.Count - 1; i >= 0; i--)
-                {
-                    if (FQueue[i].Owner == this)
-                    {
-                        lDropped.Insert(0, FQueue[i].Command);
-                        FQueue.RemoveAt(i);
-                    }
-                }
-            }
-            if (lDropped.Count > 0)
-            {
-                ProcessAbortHandle(lDropped);
+                FQueue.RemoveAll(i => i.Owner == this);
             }
         }
 

@@ -102,7 +102,7 @@ namespace Torritix.Tuning.Common.Applications.Tab
 
         public ITabItem AddTabItem(string aHeader, DTabShowAction aSelectedAction, Action aUnselectedAction, object aTag)
         {
-            TTabItem lItem = new TTabItem(aHeader, aHeader, aTag, FTabItems.Count, true, aSelectedAction, aUnselectedAction);
+            TTabItem lItem = new TTabItem(aHeader, aHeader, aTag, FTabItems.Count, aSelectedAction, aUnselectedAction);
             FTabItems.Add(lItem);
             FDeleteCommand.RaiseCanExecuteChanged();
             return lItem;
@@ -110,7 +110,7 @@ namespace Torritix.Tuning.Common.Applications.Tab
 
         public ITabItem AddTabItem(string aHeader, DTabShowAction aSelectedAction, Action aUnselectedAction, int aOrder, object aModule, bool aIsEnabled, string aToolTip)
         {
-            TTabItem lItem = new TTabItem(aHeader, aToolTip, aModule, aOrder, aIsEnabled, aSelectedAction, aUnselectedAction);
+            TTabItem lItem = new TTabItem(aHeader, aToolTip, aModule, aOrder, aSelectedAction, aUnselectedAction);
             int lIndex = 0;
             while (lIndex < FTabItems.Count && OrderOf(FTabItems[lIndex]) <= aOrder)
             {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Windows.Input;
 
 namespace Torritix.Tuning.Common.Applications.Tab
 {
@@ -38,20 +37,18 @@ namespace Torritix.Tuning.Common.Applications.Tab
         private readonly string FToolTip;
         private readonly object FTag;
         private readonly int FOrder;
-        private readonly bool FIsEnabled;
         private readonly DTabShowAction FSelectedAction;
         private readonly Action FUnselectedAction;
         private bool FWasSelected;
 
         #endregion
 
-        public TTabItem(string aHeader, string aToolTip, object aTag, int aOrder, bool aIsEnabled, DTabShowAction aSelectedAction, Action aUnselectedAction)
+        public TTabItem(string aHeader, string aToolTip, object aTag, int aOrder, DTabShowAction aSelectedAction, Action aUnselectedAction)
         {
             FHeader = aHeader;
             FToolTip = aToolTip;
             FTag = aTag;
             FOrder = aOrder;
-            FIsEnabled = aIsEnabled;
             FSelectedAction = aSelectedAction;
             FUnselectedAction = aUnselectedAction;
         }
@@ -79,11 +76,6 @@ namespace Torritix.Tuning.Common.Applications.Tab
         public int Order
         {
             get { return FOrder; }
-        }
-
-        public bool IsEnabled
-        {
-            get { return FIsEnabled; }
         }
 
         #endregion
@@ -160,14 +152,5 @@ namespace Torritix.Tuning.Common.Applications.Tab
 
         /// <summary>The selected tab, or null.</summary>
         ITabItem SelectedTabItem { get; set; }
-
-        /// <summary>Closes the tab given as parameter (an ITabItem, a tab's tag, or null for the selected tab).</summary>
-        ICommand DeleteCommand { get; }
-
-        /// <summary>Raised before a tab is closed; Cancel keeps it.</summary>
-        event EventHandler<TabDeletingEventArgs> TabDeleting;
-
-        /// <summary>Adds a tab at the end and returns it.</summary>
-        ITabItem AddTabItem(string aHeader, DTabShowAction aSelectedAction, Action aUnselectedAction, object aTag);
     }
 }
