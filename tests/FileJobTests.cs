@@ -200,7 +200,11 @@ namespace ManagePlanGuide.Tests
             using (ShellHarness lHarness = new ShellHarness())
             {
                 lHarness.Send(CConnect);
-                string lOut = lHarness.Send("select 0", "send rewrite", "send plancontrol", "select 3", "send plancontrol").Replace("\r", "");
+                string lOut = lHarness.Send("send rewrite", "send plancontrol", "select 0", "send rewrite", "send plancontrol", "select 3", "send plancontrol").Replace("\r", "");
+                // With no guide selected nothing is sent, and nothing fails.
+                string lNoGuide = lOut.Substring(0, lOut.IndexOf("> select 0"));
+                Assert.DoesNotContain("received", lNoGuide);
+                Assert.DoesNotContain("error: ", lNoGuide);
                 Assert.Contains("SQL Rewrite received WorkFlowSendSQLToSQLText:\n  ConnectionProfile: Server=SRV1;User=sa\n  SetDatabase: Sales\n"
                     + "  SQLText: SELECT OrderID, OrderDate FROM dbo.Orders WHERE CustomerID = @CustomerID;", lOut);
                 Assert.Contains("Plan Control received WorkFlowSendSQLToPlanControl:\n  ConnectionProfile: Server=SRV1;User=sa\n  SetDatabase: Sales\n"
@@ -235,6 +239,18 @@ namespace ManagePlanGuide.Tests
                 Assert.Contains("pg_FromRewrite", NamesOnServer("SRV1", "HR"));
                 Assert.Contains("grid: 4 rows", lOut);
                 Assert.Contains("pg_FromRewrite", lOut.Substring(lOut.IndexOf("> list")));
+
+                // A database the server lacks is refused with the engine's message and no tab. With
+                // SRV2's tab selected, opening SRV1 on another database selects SRV1's tab and
+                // changes its database, not SRV2's.
+                lOut = lHarness.Send("open Server=SRV2;User=sa NoSuchDb pg_x", "new", "SelectedProfile=Server=SRV2;User=sa", "SelectedDatabase=Archive", "ok",
+                    "open Server=SRV1;User=sa Sales pg_GetOrders", "yes", "list", "tab 2", "list");
+                Assert.Contains("[Error] The database 'NoSuchDb' does not exist on server SRV2.", lOut);
+                Assert.DoesNotContain("error: ", lOut);
+                string lSwitched = lOut.Substring(lOut.IndexOf("> list"));
+                Assert.Contains("session tabs: 1 [SRV1 (sa)]  2 SRV2 (sa)\ndatabase: Sales", lSwitched.Replace("\r", ""));
+                Assert.Contains("grid: 7 rows", lSwitched);
+                Assert.Contains("database: Archive", lOut.Substring(lOut.LastIndexOf("> list")));
             }
         }
     }

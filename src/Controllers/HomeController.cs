@@ -411,9 +411,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void SendSQLToSQLRewriteCommand()
         {
-            // Sending needs a session. CurrentPlanGuide is read without a null check, so the
-            // command expects a guide to be selected.
-            if (FDataServcie.Value.CurrentSession != null)
+            // Sending needs a session and a selected guide; with either missing nothing is sent.
+            if (FDataServcie.Value.CurrentSession != null && FDataServcie.Value.CurrentPlanGuide != null)
             {
                 WFSSQLToLab lWorkflowSQLToLab = new WFSSQLToLab();
                 lWorkflowSQLToLab.ConnectionProfile = FDataServcie.Value.CurrentSession.ConnectionProfile;
@@ -431,7 +430,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void SendSQLToPlanControlCommand()
         {
-            if (FDataServcie.Value.CurrentSession != null)
+            if (FDataServcie.Value.CurrentSession != null && FDataServcie.Value.CurrentPlanGuide != null)
             {
                 WFSSQLTOPlanControl lWorkflowToPlanControl = new WFSSQLTOPlanControl();
                 lWorkflowToPlanControl.ConnectionProfile = FDataServcie.Value.CurrentSession.ConnectionProfile;
@@ -583,8 +582,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 {
                     if (lItem.ColumnName == "Valid/Invalid")
                     {
-                        // This writes the IsValid value's own ToString text directly to the row.
-                        lItem.Value = FDataServcie.Value.CurrentPlanGuide.IsValid.ToString();
+                        // The same Valid/Invalid/Unknown label as the row gets when the guide is
+                        // selected.
+                        lItem.Value = FDataServcie.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.YES ? "Valid" : FDataServcie.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.NO ? "Invalid" : "Unknown";
                         break;
                     }
                 }

@@ -290,14 +290,17 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                             PGSession lCurrentTabSession = FDataService.Value.PGSessions.FirstOrDefault(s => s.ConnectionProfile.Equals(lData.ConnectionProfile));
                             if (lCurrentTabSession != null)
                             {
-                                // When the database differs and the user agrees, the database of
-                                // the existing session changes; no second session is opened.
+                                // When the database differs and the user agrees, the existing
+                                // session's tab is selected (so it becomes the current session)
+                                // and its database changes; no second session is opened.
                                 if (lData.SetDatabase != lCurrentTabSession.Database)
                                 {
                                     IShellService lCurrentShell = FContainer.GetExportedValue<IShellService>();
                                     bool lIsContinue = FShowMessageSerive.Value.ShowYesNoQuestion(lCurrentShell.ShellView, "Confirmation", string.Format(rcString.Confirm_ChangeDatabase, lData.SetDatabase));
                                     if (lIsContinue)
                                     {
+                                        TabHeaderService lTabHeaderService = FContainer.GetExportedValue<TabHeaderService>();
+                                        lTabHeaderService.SelectedTabItem = lTabHeaderService.TabItems.First(t => lCurrentTabSession.ConnectionProfile.Equals(t.Tag));
                                         FTabHeaderController.Value.ChangeDatabase(lData.SetDatabase);
                                     }
                                     else

@@ -239,11 +239,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             FEngineService.ExecuteCommnad(tempCommandStructure);
             
             // Set by the ConnectToDatabase reply handler. If no readable result arrived, this is
-            // null and the next line throws.
+            // null and null is returned: the session was refused.
             PGSession tempPGSession = tempCommandStructure.SendBackData as PGSession;
 
             // DefaultDatabase is taken from the caller's session, not from the engine reply.
-            tempPGSession.DefaultDatabase = aSession.DefaultDatabase;
+            if (tempPGSession != null)
+            {
+                tempPGSession.DefaultDatabase = aSession.DefaultDatabase;
+            }
 
             return tempPGSession;
         }
@@ -594,8 +597,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     #region Confirm delete plan guides
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
-                                    // Unlike the other Result branches, an unreadable message is
-                                    // not checked for null here.
+                                    // As in the other Result branches, an unreadable message is
+                                    // skipped.
+                                    if (tempRetSessions == null)
+                                    {
+                                        continue;
+                                    }
+
                                     PGSession tempPGSession = FPGSessions.SingleOrDefault(tempRetSessions[0]);
                                     if (tempPGSession == null)
                                     {
@@ -768,6 +776,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                 else if (tempType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
+
+                                    if (tempRetSessions == null)
+                                    {
+                                        continue;
+                                    }
 
                                     PGSession tempCurrentSession = null;
                                     tempCurrentSession = FPGSessions.SingleOrDefault(tempRetSessions[0]);
