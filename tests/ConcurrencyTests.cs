@@ -28,6 +28,7 @@ namespace ManagePlanGuide.Tests
             Assert.False(lService.IsActionAllowed(ManagePlanGuideCommand.Refresh, lBusyKeys));
             Assert.False(lService.IsActionAllowed(ManagePlanGuideCommand.Drop, lBusyKeys));
             Assert.False(lService.IsActionAllowed(ManagePlanGuideCommand.CloseSession, lBusyKeys));
+            Assert.False(lService.IsActionAllowed(ManagePlanGuideCommand.SelectPlanGuide, lBusyKeys));
             Assert.True(lService.IsActionAllowed(ManagePlanGuideCommand.Export, lBusyKeys));
             Assert.True(lService.IsActionAllowed(ManagePlanGuideCommand.Refresh, lOtherKeys));
             Assert.True(lService.IsActionAllowed(ManagePlanGuideCommand.CloseApplication, lOtherKeys));

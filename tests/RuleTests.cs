@@ -162,19 +162,20 @@ namespace ManagePlanGuide.Tests
         [Fact]
         public void ResultCountsEachStatusOnceAndIgnoresNull()
         {
-            PGOparetionResultDataModel lResult = new PGOparetionResultDataModel() { TotalWorking = 5 };
+            PGOparetionResultDataModel lResult = new PGOparetionResultDataModel() { TotalWorking = 7 };
             TPlanGuideStatus[] lStatuses = { TPlanGuideStatus.Created, TPlanGuideStatus.Replaced, TPlanGuideStatus.Existing,
-                                             TPlanGuideStatus.Created_Failed, TPlanGuideStatus.Null, TPlanGuideStatus.Created };
+                                             TPlanGuideStatus.Created_Failed, TPlanGuideStatus.Null, TPlanGuideStatus.Created,
+                                             TPlanGuideStatus.SQLErr, TPlanGuideStatus.DotNetErr };
 
             lResult.UpdatePlanGuideResult(lStatuses.Select(s => new PlanGuide() { Status = s }));
 
-            Assert.Equal(5, lResult.Total);
+            Assert.Equal(7, lResult.Total);
             Assert.Equal(2, lResult.Created);
             Assert.Equal(1, lResult.Replaced);
             Assert.Equal(1, lResult.Existing);
-            Assert.Equal(1, lResult.Failed);
+            Assert.Equal(3, lResult.Failed);
             Assert.Equal(3, lResult.Passed);
-            Assert.Equal(2, lResult.NotPassed);
+            Assert.Equal(4, lResult.NotPassed);
             Assert.Equal(1.0, lResult.Progress);
         }
     }

@@ -177,6 +177,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.DataModels
                     case TPlanGuideStatus.ObjectChanged:
                     case TPlanGuideStatus.UnknowErr:
                     case TPlanGuideStatus.NotAMember:
+                    case TPlanGuideStatus.DotNetErr:
+                    case TPlanGuideStatus.SQLErr:
                         Failed += 1;
                         NotPassed += 1;
                         break;
@@ -194,8 +196,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.DataModels
                         break;
                     // These statuses count as passed without touching any detail counter, so
                     // Passed can be greater than Replaced + Deleted + Created.
-                    case TPlanGuideStatus.DotNetErr:
-                    case TPlanGuideStatus.SQLErr:
                     case TPlanGuideStatus.BackupJanusData:
                     case TPlanGuideStatus.NoAuditDetail:
                         Passed += 1;

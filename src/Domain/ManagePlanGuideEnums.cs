@@ -88,7 +88,13 @@ namespace Torritix.Tuning.SQLSvr.Domain.ManagePlanGuide
         SortSQLHandle = 23,
         #endregion
 
-        DeleteOrphanStatements = 24
+        DeleteOrphanStatements = 24,
+
+        #region Grid
+        SelectPlanGuide = 25,
+        ViewPlanGuide = 26,
+        DeleteSelectPlanGuides = 27
+        #endregion
     }
 
     /// <summary>

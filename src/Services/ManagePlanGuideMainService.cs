@@ -364,8 +364,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             // ManagePlanGuideCommand.
             var vAction = (ManagePlanGuideCommand)aActionWantToPerform;
 
-            // Commands without a case here, such as SelectPlanGuide or ViewPlanGuide, keep the
-            // AllowPassThrough default and are always allowed by this method.
+            // Commands without a case here, such as the enable, disable and validate buttons, keep
+            // the AllowPassThrough default and are always allowed by this method.
             switch (vAction)
             {
                 case ManagePlanGuideCommand.Refresh:
@@ -400,6 +400,15 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                     break;
                 case ManagePlanGuideCommand.DeleteOrphanStatements:
                     vResult = Concurrent(Keys, Processing.DeleteOrphanStatements, ConcurrentAction.PassThrough);
+                    break;
+                case ManagePlanGuideCommand.SelectPlanGuide:
+                    vResult = Concurrent(Keys, Processing.SelectPlanGuide, ConcurrentAction.PassThrough);
+                    break;
+                case ManagePlanGuideCommand.ViewPlanGuide:
+                    vResult = Concurrent(Keys, Processing.ViewPlanGuide, ConcurrentAction.PassThrough);
+                    break;
+                case ManagePlanGuideCommand.DeleteSelectPlanGuides:
+                    vResult = Concurrent(Keys, Processing.DeleteSelectPlanGuides, ConcurrentAction.PassThrough);
                     break;
             }
 
