@@ -21,16 +21,16 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide
             sNameBuilder.Append(TConnectionManager.GetStrParameterValue(
                 TParaSSKey.DefaultMPGExportImportFileName));
 
-            // Each DateTime.Now call reads the clock anew, so a tick across midnight or a second
-            // boundary can mix parts of two instants in one name.
+            // The clock is read once, so every field comes from the same instant.
+            DateTime lNow = DateTime.Now;
             sNameBuilder.Append("-");
-            sNameBuilder.Append(DateTime.Now.Year);
-            sNameBuilder.Append(DateTime.Now.Month.ToString("D2"));
-            sNameBuilder.Append(DateTime.Now.Day.ToString("D2"));
+            sNameBuilder.Append(lNow.Year);
+            sNameBuilder.Append(lNow.Month.ToString("D2"));
+            sNameBuilder.Append(lNow.Day.ToString("D2"));
             sNameBuilder.Append("-");
-            sNameBuilder.Append(DateTime.Now.Hour.ToString("D2"));
-            sNameBuilder.Append(DateTime.Now.Minute.ToString("D2"));
-            sNameBuilder.Append(DateTime.Now.Second.ToString("D2"));
+            sNameBuilder.Append(lNow.Hour.ToString("D2"));
+            sNameBuilder.Append(lNow.Minute.ToString("D2"));
+            sNameBuilder.Append(lNow.Second.ToString("D2"));
             sNameBuilder.Append(".qsosspg");
             return sNameBuilder.ToString();
         }

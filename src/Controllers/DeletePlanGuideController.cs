@@ -225,7 +225,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 						switch(aMsgCatagory)
 						{
 							case PathValidateResult.Valid:
-								break;
+								return true;
 							case PathValidateResult.Error:
 								FContainer.GetExportedValue<IShowMessageService>().ShowError(aShellSryc.ShellView, "Error", retMsg);
 								break;

@@ -197,8 +197,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                 if (aCallBackMsgType == TMessageType.Return)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out list);
-                                    // Only the first session of each returned message is read; the
-                                    // engine is sent one session per import.
+                                    // An unreadable message is skipped. Only the first session of
+                                    // each returned message is read; the engine is sent one
+                                    // session per import.
+                                    if (list == null)
+                                    {
+                                        continue;
+                                    }
                                     aSession = list[0];
 
                                     if (aSession.Status == TSessionStatus.Error)
@@ -293,9 +298,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             }
 
             AnyJobInProcess = true;
-            // Clears the flag only when validation fails. If CurrentSession is null, or no
-            // ExecuteCommnad handler is set, the flag stays true and the Import button stays
-            // disabled.
+            // Cleared again when validation fails, when there is no current session or when no
+            // ExecuteCommnad handler is set; else the engine's EngineNotify clears it.
             if (ValidateImportPath() && ValidateBackUpPath())
             {
                 if (FDataSvr.Value.CurrentSession != null)
@@ -329,6 +333,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
                     if(FEngineService.ExecuteCommnad !=null)
                         FEngineService.ExecuteCommnad(dataCmdStru);
+                    else
+                        AnyJobInProcess = false;
+                }
+                else
+                {
+                    AnyJobInProcess = false;
                 }
             }
             else
@@ -366,12 +376,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         }
 
         /// <summary>
-        /// Only BackupPath is watched; toggling IsBackupPG does not re-evaluate whether Import can
-        /// run.
+        /// BackupPath and IsBackupPG are watched, since CanImportProc reads both.
         /// </summary>
         private void FPGTargetDBOperationViewModel_PropChanged(object sender, PropertyChangedEventArgs e)
         {
-            if(e.PropertyName == "BackupPath")
+            if(e.PropertyName == "BackupPath" || e.PropertyName == "IsBackupPG")
             {
                 FImportCommand.RaiseCanExecuteChanged();
             }

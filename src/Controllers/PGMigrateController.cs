@@ -139,8 +139,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                             else if (messageType == TMessageType.mtResult)
                             {
                                 // Each result message is read as a session collection, and only
-                                // its first session is used.
+                                // its first session is used; an unreadable message is skipped.
                                 Domain.ManagePlanGuide.ManagePlanGuideXML.Read(aReturnMessage[i], out pgSessions);
+                                if (pgSessions == null)
+                                {
+                                    continue;
+                                }
                                 pgSession = pgSessions[0];
                                 
                                 // A failed session stops processing of the remaining messages in
@@ -306,6 +310,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 {
                     FEngineService.ExecuteCommnad(tCommandStru);
                 }
+                else
+                {
+                    AnyJobInProcess = false;
+                }
+            }
+            else
+            {
+                AnyJobInProcess = false;
             }
         }
 
@@ -377,6 +389,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     tWebMesg = rcString.ConnectionValid;
                     tMessageType = PathValidateResult.Error;
                 }
+                tDBAccessHelper.Dispose();
 
                 // Fail returns false without showing a message of its own.
                 if (tMessageType == PathValidateResult.Fail)
@@ -468,7 +481,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         private void FPGTargetDBOperationViewModel_PropChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only the properties that CanMigrateProc reads trigger a re-check of the command.
-            if (e.PropertyName == "BackupPath")
+            if (e.PropertyName == "BackupPath" || e.PropertyName == "IsBackupPG")
             {
                 FMigrateCommand.RaiseCanExecuteChanged();
             }
