@@ -239,7 +239,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             FEngineService.ExecuteCommnad(tempCommandStructure);
             
             // Set by the ConnectToDatabase reply handler. If no readable result arrived, this is
-            // null and null is returned: the session was refused.
+            // null, which tells the caller that the session was refused.
             PGSession tempPGSession = tempCommandStructure.SendBackData as PGSession;
 
             // DefaultDatabase is taken from the caller's session, not from the engine reply.
