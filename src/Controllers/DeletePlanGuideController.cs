@@ -202,13 +202,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 			try
 			{
 				string retMsg = null;
-				var aShellSryc = FContainer.GetExportedValue<IShellService>();
+				var aShellSvc = FContainer.GetExportedValue<IShellService>();
 				var aMsgService = FContainer.GetExportedValue<IFileHelper>();
 
 				// Continue and Valid pass; Invalid, Error and Warning all reject OK and return the
 				// message to the dialog.
-				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, out retMsg);
-				if(aMsgCatagory == PathValidateResult.Invalid)
+				var aMsgCategory = aMsgService.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
+				if(aMsgCategory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);
 					outMsg.Add(aUserMessage);
@@ -220,17 +220,17 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 				}
 				else
 				{
-					if(aMsgCatagory != PathValidateResult.Continue)
+					if(aMsgCategory != PathValidateResult.Continue)
 					{
-						switch(aMsgCatagory)
+						switch(aMsgCategory)
 						{
 							case PathValidateResult.Valid:
 								return true;
 							case PathValidateResult.Error:
-								FContainer.GetExportedValue<IShowMessageService>().ShowError(aShellSryc.ShellView, "Error", retMsg);
+								FContainer.GetExportedValue<IShowMessageService>().ShowError(aShellSvc.ShellView, "Error", retMsg);
 								break;
 							case PathValidateResult.Warning:
-								FContainer.GetExportedValue<IShowMessageService>().ShowWarning(aShellSryc.ShellView, "Warning", retMsg);
+								FContainer.GetExportedValue<IShowMessageService>().ShowWarning(aShellSvc.ShellView, "Warning", retMsg);
 								break;
 						}
 

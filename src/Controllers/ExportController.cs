@@ -155,13 +155,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 				string retMsg = null;
 				ShowWaitCursor();
 
-				var aShellSryc = FContainer.GetExportedValue<IShellService>();
+				var aShellSvc = FContainer.GetExportedValue<IShellService>();
 				var aMsgService = FContainer.GetExportedValue<IFileHelper>();
 
 				// Continue and Valid pass; Invalid, Error and Warning all keep the dialog open,
 				// with retMsg as the message.
-				var aMsgCatagory = aMsgService.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSryc.ShellView, out retMsg);
-				if(aMsgCatagory == PathValidateResult.Invalid)
+				var aMsgCategory = aMsgService.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
+				if(aMsgCategory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);
 					outMsg.Add(aUserMessage);
@@ -171,17 +171,17 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 				}
 				else
 				{
-					if(aMsgCatagory != PathValidateResult.Continue)
+					if(aMsgCategory != PathValidateResult.Continue)
 					{
-						switch(aMsgCatagory)
+						switch(aMsgCategory)
 						{
 							case PathValidateResult.Valid:
 								return true;
 							case PathValidateResult.Error:
-								FContainer.GetExportedValue<IShowMessageService>().ShowError(aShellSryc.ShellView, "Error", retMsg);
+								FContainer.GetExportedValue<IShowMessageService>().ShowError(aShellSvc.ShellView, "Error", retMsg);
 								break;
 							case PathValidateResult.Warning:
-								FContainer.GetExportedValue<IShowMessageService>().ShowWarning(aShellSryc.ShellView, "Warning", retMsg);
+								FContainer.GetExportedValue<IShowMessageService>().ShowWarning(aShellSvc.ShellView, "Warning", retMsg);
 								break;
 						}
 

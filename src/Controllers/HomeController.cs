@@ -62,7 +62,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// <summary>
         /// Instance of drop plan guide command.
         /// </summary>
-        private readonly DelegateCommand FDroplanGuideCommand;
+        private readonly DelegateCommand FDropPlanGuideCommand;
 
         /// <summary>
         /// Instance of refresh plan guide command.
@@ -112,7 +112,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// <summary>
         /// Service provider interface of message.
         /// </summary>
-        private readonly Lazy<IShowMessageService> FShowMessageSerive;
+        private readonly Lazy<IShowMessageService> FShowMessageService;
 
         /// <summary>
         /// Shell service instance.
@@ -128,17 +128,17 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// <summary>
         /// Instance of SQLTextEditor tool bar list for drawing.
         /// </summary>
-        private readonly ObservableCollection<BaseUIDataModel> FSendToOptimzieDataModel;
+        private readonly ObservableCollection<BaseUIDataModel> FSendToOptimizeDataModel;
 
         /// <summary>
         /// Instance of SQLTextEditor shortcut menu list for drawing.
         /// </summary>
-        private readonly ObservableCollection<BaseUIDataModel> FSendToOptimziePopupDataModel;
+        private readonly ObservableCollection<BaseUIDataModel> FSendToOptimizePopupDataModel;
 
         /// <summary>
         /// Instance of data service.
         /// </summary>
-        private readonly Lazy<IDataService> FDataServcie;
+        private readonly Lazy<IDataService> FDataService;
 
         #endregion Private Instance Variables
 
@@ -166,11 +166,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FCommandList = new ObservableCollection<BaseUIDataModel>();
 
             // SQLEditor related
-            FSendToOptimzieDataModel = new ObservableCollection<BaseUIDataModel>();
-            FSendToOptimziePopupDataModel = new ObservableCollection<BaseUIDataModel>();
+            FSendToOptimizeDataModel = new ObservableCollection<BaseUIDataModel>();
+            FSendToOptimizePopupDataModel = new ObservableCollection<BaseUIDataModel>();
 
             // MessageService
-            FShowMessageSerive = aContainer.GetExport<IShowMessageService>();
+            FShowMessageService = aContainer.GetExport<IShowMessageService>();
 
             // Shell service
             FShellSvr = FContainer.GetExport<IShellService>();
@@ -181,8 +181,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FValidatePlanGuideCommand = new DelegateCommand(this.ValidatePlanGuideCommand, this.CanValidateSelectedPlanGuide);
             // Each action command is paired with a predicate that combines the concurrency check
             // and, where the action works on a selection, a non-empty selection.
-            FDroplanGuideCommand = new DelegateCommand(this.DroplanGuideCommand, this.CanDropSelectedPlanGuide);
-            FRefreshPlanGuideCommand = new DelegateCommand(this.RefreshPlanGuideCommand, this.CanRefleshPlanGuide);
+            FDropPlanGuideCommand = new DelegateCommand(this.DropPlanGuideCommand, this.CanDropSelectedPlanGuide);
+            FRefreshPlanGuideCommand = new DelegateCommand(this.RefreshPlanGuideCommand, this.CanRefreshPlanGuide);
             FMigratePlanGuideCommand = new DelegateCommand(this.MigratePlanGuideCommand, this.CanMigrateSelectedPlanGuide);
             FImportPlanGuideCommand = new DelegateCommand(this.ImportPlanGuideCommand, this.CanImportPlanGuide);
             FExportPlanGuideCommand = new DelegateCommand(this.ExportPlanGuideCommand, this.CanExportSelectedPlanGuide);
@@ -197,10 +197,10 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             // show detail command
             FShowDetailCommand = new DelegateCommand(this.ShowDetailCommand);
 
-            FDataServcie = aDataService;
+            FDataService = aDataService;
             // Weak listeners let the data service and main service raise events without keeping
             // this controller alive; the matching removal happens in DataService_PropertyChanged.
-            this.AddWeakEventListener(FDataServcie.Value, this.DataService_PropertyChanged);
+            this.AddWeakEventListener(FDataService.Value, this.DataService_PropertyChanged);
             this.AddWeakEventListener(FContainer.GetExportedValue<ManagePlanGuideMainService>(), this.MainService_PropertyChanged);
         }
 
@@ -216,15 +216,15 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             // The toolbar and the popup menu are built from the same two send commands, so both
             // invoke the same handlers.
             SendToOptimizeToolBarDataModel sendToolBar = new SendToOptimizeToolBarDataModel(FSendSQLToSQLRewriteCommand, FSendSQLToPlanControlCommand);
-            FSendToOptimzieDataModel.Add(sendToolBar);
+            FSendToOptimizeDataModel.Add(sendToolBar);
 
             SendToOptimzePopupMenuDataModel sendPopupMenu = new SendToOptimzePopupMenuDataModel(FSendSQLToSQLRewriteCommand, FSendSQLToPlanControlCommand);
-            FSendToOptimziePopupDataModel.Add(sendPopupMenu);
+            FSendToOptimizePopupDataModel.Add(sendPopupMenu);
 
             // The view model receives the same collections the controller fills, so later
             // additions here would reach the view.
-            FHomeViewModel.Value.SendToOptimizeDataModel = FSendToOptimzieDataModel;
-            FHomeViewModel.Value.SendToOptimizePopupDataModel = FSendToOptimziePopupDataModel;
+            FHomeViewModel.Value.SendToOptimizeDataModel = FSendToOptimizeDataModel;
+            FHomeViewModel.Value.SendToOptimizePopupDataModel = FSendToOptimizePopupDataModel;
         }
 
         /// <summary>
@@ -256,8 +256,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             // Export needs at least one selected row as well as an unblocked action. A null
             // selection index counts as no selection. The result is only re-read when UpdateAction
             // raises CanExecuteChanged.
-            return this.CheckConcurrent(ManagePlanGuideCommand.Export) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Export) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -280,8 +280,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </remarks>
         private bool CanMigrateSelectedPlanGuide()
         {
-            return this.CheckConcurrent(ManagePlanGuideCommand.Migrate) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Migrate) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         /// <returns>A value indicating whether can perform refresh plan guide operation.</returns>
         /// <remarks>Refresh action should not be blocked.</remarks>
-        private bool CanRefleshPlanGuide()
+        private bool CanRefreshPlanGuide()
         {
             return this.CheckConcurrent(ManagePlanGuideCommand.Reflush);
         }
@@ -304,8 +304,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </remarks>
         private bool CanDropSelectedPlanGuide()
         {
-            return this.CheckConcurrent(ManagePlanGuideCommand.Drop) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Drop) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -318,8 +318,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </remarks>
         private bool CanValidateSelectedPlanGuide()
         {
-            return this.CheckConcurrent(ManagePlanGuideCommand.Validate) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Validate) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -332,8 +332,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </remarks>
         private bool CanDisableSelectedPlanGuide()
         {
-            return this.CheckConcurrent(ManagePlanGuideCommand.Disable) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Disable) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -346,8 +346,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </remarks>
         private bool CanEnableSelectedPlanGuide()
         {
-            return this.CheckConcurrent(ManagePlanGuideCommand.Enable) && FDataServcie.Value.SelectedPlanGuidesIndex != null
-                && FDataServcie.Value.SelectedPlanGuidesIndex.Count > 0;
+            return this.CheckConcurrent(ManagePlanGuideCommand.Enable) && FDataService.Value.SelectedPlanGuidesIndex != null
+                && FDataService.Value.SelectedPlanGuidesIndex.Count > 0;
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FEnablePlanGuideCommand.RaiseCanExecuteChanged();
             FDisablePlanGuideCommand.RaiseCanExecuteChanged();
             FValidatePlanGuideCommand.RaiseCanExecuteChanged();
-            FDroplanGuideCommand.RaiseCanExecuteChanged();
+            FDropPlanGuideCommand.RaiseCanExecuteChanged();
             FRefreshPlanGuideCommand.RaiseCanExecuteChanged();
             FImportPlanGuideCommand.RaiseCanExecuteChanged();
             FMigratePlanGuideCommand.RaiseCanExecuteChanged();
@@ -376,7 +376,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         {
             // With no session open, every concurrency check passes, so the concurrency state only
             // restricts commands after login.
-            if (FDataServcie.Value.CurrentSession == null)
+            if (FDataService.Value.CurrentSession == null)
             {
                 return true;
             }
@@ -384,7 +384,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             // The concurrency keys come from the command and the current session, so the same
             // command can be blocked in one session and allowed in another.
             ManagePlanGuideMainService mainService = FContainer.GetExportedValue<ManagePlanGuideMainService>();
-            return mainService.IsActionAllowed(aCommand, ManagePlanGuideUtil.GetKeysToCheck(aCommand, FDataServcie.Value.CurrentSession));
+            return mainService.IsActionAllowed(aCommand, ManagePlanGuideUtil.GetKeysToCheck(aCommand, FDataService.Value.CurrentSession));
         }
 
         /// <summary>
@@ -412,14 +412,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         private void SendSQLToSQLRewriteCommand()
         {
             // Sending needs a session and a selected guide; with either missing nothing is sent.
-            if (FDataServcie.Value.CurrentSession != null && FDataServcie.Value.CurrentPlanGuide != null)
+            if (FDataService.Value.CurrentSession != null && FDataService.Value.CurrentPlanGuide != null)
             {
                 WFSSQLToLab lWorkflowSQLToLab = new WFSSQLToLab();
-                lWorkflowSQLToLab.ConnectionProfile = FDataServcie.Value.CurrentSession.ConnectionProfile;
-                lWorkflowSQLToLab.SetDatabase = FDataServcie.Value.CurrentSession.Database;
+                lWorkflowSQLToLab.ConnectionProfile = FDataService.Value.CurrentSession.ConnectionProfile;
+                lWorkflowSQLToLab.SetDatabase = FDataService.Value.CurrentSession.Database;
                 // Only connection, database and query text are passed to SQL Rewrite; scope and
                 // hints are not.
-                lWorkflowSQLToLab.SQLText = FDataServcie.Value.CurrentPlanGuide.QueryText;
+                lWorkflowSQLToLab.SQLText = FDataService.Value.CurrentPlanGuide.QueryText;
 
                 IntegrationService.Instance.Integrate(WorkflowControllerCommandType.WorkFlowSendSQLToSQLText, lWorkflowSQLToLab);
             }
@@ -430,21 +430,21 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void SendSQLToPlanControlCommand()
         {
-            if (FDataServcie.Value.CurrentSession != null && FDataServcie.Value.CurrentPlanGuide != null)
+            if (FDataService.Value.CurrentSession != null && FDataService.Value.CurrentPlanGuide != null)
             {
                 WFSSQLTOPlanControl lWorkflowToPlanControl = new WFSSQLTOPlanControl();
-                lWorkflowToPlanControl.ConnectionProfile = FDataServcie.Value.CurrentSession.ConnectionProfile;
-                lWorkflowToPlanControl.SetDatabase = FDataServcie.Value.CurrentSession.Database;
+                lWorkflowToPlanControl.ConnectionProfile = FDataService.Value.CurrentSession.ConnectionProfile;
+                lWorkflowToPlanControl.SetDatabase = FDataService.Value.CurrentSession.Database;
 
-                switch (FDataServcie.Value.CurrentPlanGuide.ScopeType)
+                switch (FDataService.Value.CurrentPlanGuide.ScopeType)
                 {
                     case TScopeType.OBJECT:
                         {
-                            lWorkflowToPlanControl.DatabaseObjectName = FDataServcie.Value.CurrentPlanGuide.ScopeObjectName;
-                            lWorkflowToPlanControl.DatabaseSchemaName = FDataServcie.Value.CurrentPlanGuide.ScopeSchema;
+                            lWorkflowToPlanControl.DatabaseObjectName = FDataService.Value.CurrentPlanGuide.ScopeObjectName;
+                            lWorkflowToPlanControl.DatabaseSchemaName = FDataService.Value.CurrentPlanGuide.ScopeSchema;
                             // The object name is the schema and object joined by C_SplitPoint, for
                             // example "dbo" and "Orders" give "dbo.Orders".
-                            lWorkflowToPlanControl.ObjectName = FDataServcie.Value.CurrentPlanGuide.ScopeSchema + C_SplitPoint + FDataServcie.Value.CurrentPlanGuide.ScopeObjectName;
+                            lWorkflowToPlanControl.ObjectName = FDataService.Value.CurrentPlanGuide.ScopeSchema + C_SplitPoint + FDataService.Value.CurrentPlanGuide.ScopeObjectName;
                         }
 
                         break;
@@ -454,9 +454,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     case TScopeType.TEMPLATE:
                         // A null or empty batch is not sent, so BatchScript keeps whatever the
                         // workflow object starts with.
-                        if (!string.IsNullOrEmpty(FDataServcie.Value.CurrentPlanGuide.ScopeBatch))
+                        if (!string.IsNullOrEmpty(FDataService.Value.CurrentPlanGuide.ScopeBatch))
                         {
-                            lWorkflowToPlanControl.BatchScript = FDataServcie.Value.CurrentPlanGuide.ScopeBatch;
+                            lWorkflowToPlanControl.BatchScript = FDataService.Value.CurrentPlanGuide.ScopeBatch;
                         }
 
                         break;
@@ -464,9 +464,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
                 // Hints and query text are sent for every scope type, after the scope-specific
                 // fields.
-                lWorkflowToPlanControl.PGHints = FDataServcie.Value.CurrentPlanGuide.Hints;
+                lWorkflowToPlanControl.PGHints = FDataService.Value.CurrentPlanGuide.Hints;
 
-                lWorkflowToPlanControl.SQLText = FDataServcie.Value.CurrentPlanGuide.QueryText;
+                lWorkflowToPlanControl.SQLText = FDataService.Value.CurrentPlanGuide.QueryText;
 
                 IntegrationService.Instance.Integrate(WorkflowControllerCommandType.WorkFlowSendSQLToPlanControl, lWorkflowToPlanControl);
             }
@@ -484,26 +484,26 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             if (e.PropertyName == "CurrentSession")
             {
                 // current session changed
-                if (FDataServcie.Value.CurrentSession != null)
+                if (FDataService.Value.CurrentSession != null)
                 {
                     // add session database property changed event handler
-                    this.AddWeakEventListener(FDataServcie.Value.CurrentSession, this.CurrentSession_PropertyChanged);
+                    this.AddWeakEventListener(FDataService.Value.CurrentSession, this.CurrentSession_PropertyChanged);
 
                     // The view is placed in the content area before the refresh starts, so results
                     // have somewhere to show.
                     this.Run();
 
                     // after login, automatically query all plan guide information.
-                    FDataServcie.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
+                    FDataService.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
                 }
             }
-            else if (e.PropertyName == "PerviousSession")
+            else if (e.PropertyName == "PreviousSession")
             {
-                // pervious session changed.
-                if (FDataServcie.Value.PerviousSession != null)
+                // previous session changed.
+                if (FDataService.Value.PreviousSession != null)
                 {
                     // remove session database property changed event handler
-                    this.RemoveWeakEventListener(FDataServcie.Value.PerviousSession, this.CurrentSession_PropertyChanged);
+                    this.RemoveWeakEventListener(FDataService.Value.PreviousSession, this.CurrentSession_PropertyChanged);
                 }
             }
             else if (e.PropertyName == "CurrentPlanGuide")
@@ -511,27 +511,27 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 // current plan guide we selected changed.
                 this.ClearDisplayPlanGuideData();
 
-                if (FDataServcie.Value.CurrentPlanGuide != null)
+                if (FDataService.Value.CurrentPlanGuide != null)
                 {
                     // add seleced plan guide property changed event handler
-                    this.AddWeakEventListener(FDataServcie.Value.CurrentPlanGuide, this.CurrentPlanGuide_PropertyChanged);
+                    this.AddWeakEventListener(FDataService.Value.CurrentPlanGuide, this.CurrentPlanGuide_PropertyChanged);
 
                     // show query text and plan guide detail.
-                    FHomeViewModel.Value.QueryTextCaption = rcString.C_QueryText + @" - " + FDataServcie.Value.CurrentPlanGuide.Name;
-                    FHomeViewModel.Value.PlanGuideDetailCaption = rcString.C_PlangGuideDetail + @" - " + FDataServcie.Value.CurrentPlanGuide.Name;
-                    this.UpdatePlanGuideInfoValue(FDataServcie.Value.CurrentPlanGuide);
+                    FHomeViewModel.Value.QueryTextCaption = rcString.C_QueryText + @" - " + FDataService.Value.CurrentPlanGuide.Name;
+                    FHomeViewModel.Value.PlanGuideDetailCaption = rcString.C_PlangGuideDetail + @" - " + FDataService.Value.CurrentPlanGuide.Name;
+                    this.UpdatePlanGuideInfoValue(FDataService.Value.CurrentPlanGuide);
                     // Selection change is one of the points where the command enabled states are
                     // re-evaluated.
                     this.UpdateAction();
                 }
             }
-            else if (e.PropertyName == "PerviousPlanGuide")
+            else if (e.PropertyName == "PreviousPlanGuide")
             {
                 // selected plan guide changed.
-                if (FDataServcie.Value.PerviousPlanGuide != null)
+                if (FDataService.Value.PreviousPlanGuide != null)
                 {
                     // remove selected plan guide property changed event handler
-                    this.RemoveWeakEventListener(FDataServcie.Value.PerviousPlanGuide, this.CurrentPlanGuide_PropertyChanged);
+                    this.RemoveWeakEventListener(FDataService.Value.PreviousPlanGuide, this.CurrentPlanGuide_PropertyChanged);
                 }
             }
         }
@@ -548,7 +548,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             if (e.PropertyName == "Database")
             {
                 // login to another database,re-fresh plan guide information.
-                FDataServcie.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
+                FDataService.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
             }
         }
 
@@ -570,7 +570,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     {
                         // Only the Enabled row is rewritten; other rows keep the values shown when
                         // the guide was selected.
-                        lItem.Value = FDataServcie.Value.CurrentPlanGuide.Enable.ToString();
+                        lItem.Value = FDataService.Value.CurrentPlanGuide.Enable.ToString();
                         break;
                     }
                 }
@@ -584,7 +584,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     {
                         // The same Valid/Invalid/Unknown label as the row gets when the guide is
                         // selected.
-                        lItem.Value = FDataServcie.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.YES ? "Valid" : FDataServcie.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.NO ? "Invalid" : "Unknown";
+                        lItem.Value = FDataService.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.YES ? "Valid" : FDataService.Value.CurrentPlanGuide.IsValid == TPGBoolStatus.NO ? "Invalid" : "Unknown";
                         break;
                     }
                 }
@@ -596,12 +596,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 {
                     if (lItem.ColumnName == "Message")
                     {
-                        lItem.Message = ManagePlanGuideUtil.TransForm(FDataServcie.Value.CurrentPlanGuide.Message);
-                        lItem.MessageList = FDataServcie.Value.CurrentPlanGuide.MessageList;
+                        lItem.Message = ManagePlanGuideUtil.TransForm(FDataService.Value.CurrentPlanGuide.Message);
+                        lItem.MessageList = FDataService.Value.CurrentPlanGuide.MessageList;
                         // Message style applies only when the transformed message has visible
                         // text.
                         lItem.IsMessageStyle = !string.IsNullOrWhiteSpace(lItem.Message) && CollectionUtils.HasElement(lItem.Message);
-                        lItem.Status = FDataServcie.Value.CurrentPlanGuide.Status;
+                        lItem.Status = FDataService.Value.CurrentPlanGuide.Status;
                         // The row's Value mirrors the transformed message, so the grid and message
                         // style show the same text.
                         lItem.Value = lItem.Message;
@@ -704,7 +704,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         {
             // The Count check repeats the CanExecute selection rule, because the command can still
             // be invoked directly.
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
                 // Each dialog controller is taken from the container per use and released in
                 // finally, so a new instance is built every time and dropped even if Run throws.
@@ -719,9 +719,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     {
                         // The session is cloned, so setting TargetFileName does not change the
                         // shared current session.
-                        PGSession lSession = FDataServcie.Value.CurrentSession.Clone();
+                        PGSession lSession = FDataService.Value.CurrentSession.Clone();
                         lSession.TargetFileName = lExportTarget;
-                        FDataServcie.Value.ExportPlanGuide(lSession, FDataServcie.Value.SelectedPlanGuides);
+                        FDataService.Value.ExportPlanGuide(lSession, FDataService.Value.SelectedPlanGuides);
                     }
                 }
                 finally
@@ -757,7 +757,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void MigratePlanGuideCommand()
         {
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
                 Lazy<PGMigrateController> lController = FContainer.GetExport<PGMigrateController>();
                 try
@@ -780,15 +780,15 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         {
             // Refresh passes the current session from the container's IDataService export. If no
             // session exists, a null session is passed on.
-            FDataServcie.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
+            FDataService.Value.RefreshPlanGuide(FContainer.GetExport<IDataService>().Value.CurrentSession);
         }
 
         /// <summary>
         /// Drop selected plan guide.
         /// </summary>
-        private void DroplanGuideCommand()
+        private void DropPlanGuideCommand()
         {
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
                 Lazy<DeletePlanGuideController> lDeleteController = FContainer.GetExport<DeletePlanGuideController>();
                 try
@@ -797,16 +797,16 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     ObservableCollection<PlanGuide> lPlanGuideToBeDroped;
                     // The dialog returns its own list of guides to drop and a script path. The
                     // drop uses that returned list, not SelectedPlanGuides.
-                    bool lIsNotCancel = lDeleteController.Value.Run(FDataServcie.Value.SelectedPlanGuides, out lDropScriptPath, out lPlanGuideToBeDroped);
+                    bool lIsNotCancel = lDeleteController.Value.Run(FDataService.Value.SelectedPlanGuides, out lDropScriptPath, out lPlanGuideToBeDroped);
 
                     // user do not cancel.
                     if (lIsNotCancel)
                     {
                         // A cloned session carries the drop script path, so the current session's
                         // TargetFileName is left unchanged.
-                        PGSession lSession = FDataServcie.Value.CurrentSession.Clone();
+                        PGSession lSession = FDataService.Value.CurrentSession.Clone();
                         lSession.TargetFileName = lDropScriptPath;
-                        FDataServcie.Value.DeletePlanGuide(lSession, lPlanGuideToBeDroped);
+                        FDataService.Value.DeletePlanGuide(lSession, lPlanGuideToBeDroped);
                     }
                 }
                 finally
@@ -822,20 +822,20 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void ValidatePlanGuideCommand()
         {
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
                 // check whether support validate plan guide
-                TDBAccessHelper lHelper = new TDBAccessHelper(FDataServcie.Value.CurrentSession.ConnectionProfile);
+                TDBAccessHelper lHelper = new TDBAccessHelper(FDataService.Value.CurrentSession.ConnectionProfile);
                 // Guide validation is refused for these server versions. The user sees an error
                 // and no validate request is sent.
                 if (lHelper.SQLSvrVersion == Torritix.Tuning.SQLSvr.ConnectionPoolWrapper.DBVersions.SQL2000
                     || lHelper.SQLSvrVersion == Torritix.Tuning.SQLSvr.ConnectionPoolWrapper.DBVersions.Sphinx)
                 {
-                    FShowMessageSerive.Value.ShowError(FShellSvr.Value.ShellView as System.Waf.Applications.IView, "Error", rcString.PlanGuideNoSupportValidate);
+                    FShowMessageService.Value.ShowError(FShellSvr.Value.ShellView as System.Waf.Applications.IView, "Error", rcString.PlanGuideNoSupportValidate);
                     return;
                 }
 
-                FDataServcie.Value.ValidatePlanGuide(FDataServcie.Value.CurrentSession, FDataServcie.Value.SelectedPlanGuides);
+                FDataService.Value.ValidatePlanGuide(FDataService.Value.CurrentSession, FDataService.Value.SelectedPlanGuides);
             }
         }
 
@@ -844,11 +844,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void DisablePlanGuideCommand()
         {
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
                 // Disable and enable act on the whole selection with the live session, with no
                 // dialog or clone.
-                FDataServcie.Value.DisablePlanGuide(FDataServcie.Value.CurrentSession, FDataServcie.Value.SelectedPlanGuides);
+                FDataService.Value.DisablePlanGuide(FDataService.Value.CurrentSession, FDataService.Value.SelectedPlanGuides);
             }
         }
 
@@ -857,9 +857,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private void EnablePlanGuideCommand()
         {
-            if (FDataServcie.Value.SelectedPlanGuides.Count > 0)
+            if (FDataService.Value.SelectedPlanGuides.Count > 0)
             {
-                FDataServcie.Value.EnablePlanGuide(FDataServcie.Value.CurrentSession, FDataServcie.Value.SelectedPlanGuides);
+                FDataService.Value.EnablePlanGuide(FDataService.Value.CurrentSession, FDataService.Value.SelectedPlanGuides);
             }
         }
 
@@ -889,14 +889,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         private void InitializeToolBar()
         {
             // drop button
-            BarButtonDataModel lDroplanGuideButton = new BarButtonDataModel
+            BarButtonDataModel lDropPlanGuideButton = new BarButtonDataModel
                                                          {
                                                              Name = "btnDrop",
                                                              Hints = "Drop selected plan guide.",
                                                              DisplayName = "Drop",
                                                              Glyph = ToolBarGlyphType.Delete,
                                                              LargeGlyph = ToolBarGlyphType.Delete,
-                                                             CommandAction = FDroplanGuideCommand
+                                                             CommandAction = FDropPlanGuideCommand
                                                          };
 
             // enable button
@@ -911,7 +911,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                                          };
 
             // Disable button
-            BarButtonDataModel lDisablePlanGuidButton = new BarButtonDataModel
+            BarButtonDataModel lDisablePlanGuideButton = new BarButtonDataModel
                                                          {
                                                              Name = "btnDisable",
                                                              Hints = "Disable selected plan guide.",
@@ -933,7 +933,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                                          };
 
             // Refresh button
-            BarButtonDataModel lRefleshPlanGuideButton = new BarButtonDataModel
+            BarButtonDataModel lRefreshPlanGuideButton = new BarButtonDataModel
                                                          {
                                                              Name = "btnRefresh",
                                                              Hints = "Refresh all plan guides from database.",
@@ -944,7 +944,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                                          };
 
             // Migrate button
-            BarButtonDataModel lMigratePlanGuidButton = new BarButtonDataModel
+            BarButtonDataModel lMigratePlanGuideButton = new BarButtonDataModel
                                                          {
                                                              Name = "btnMigrate",
                                                              Hints = "Migrate selected plan guide to another database.",
@@ -989,12 +989,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
             // init command pane
             FCommandList.Add(lEnablePlanGuideButton);
-            FCommandList.Add(lDisablePlanGuidButton);
+            FCommandList.Add(lDisablePlanGuideButton);
             FCommandList.Add(lValidatePlanGuideButton);
-            FCommandList.Add(lDroplanGuideButton);
+            FCommandList.Add(lDropPlanGuideButton);
             FCommandList.Add(new BarItemLinkSeparatorDataModel());
-            FCommandList.Add(lRefleshPlanGuideButton);
-            FCommandList.Add(lMigratePlanGuidButton);
+            FCommandList.Add(lRefreshPlanGuideButton);
+            FCommandList.Add(lMigratePlanGuideButton);
             FCommandList.Add(lImportPlanGuideButton);
             FCommandList.Add(lExportPlanGuideButton);
             FCommandList.Add(new BarItemLinkSeparatorDataModel());

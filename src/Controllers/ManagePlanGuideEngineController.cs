@@ -86,7 +86,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         public override object ProcessUIRequest(object aCommand, object aMessage)
         {
-            object FReturnUIData = null;
+            object ReturnUIData = null;
             if (aCommand is ManagePlanGuideCommandStructure)
             {
                 ManagePlanGuideCommandStructure YourCommandStructure = aCommand as ManagePlanGuideCommandStructure;
@@ -123,7 +123,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                         }
 
                         // Whatever EngineRequest left on the command is what the UI receives back.
-                        FReturnUIData = YourCommandStructure.SendBackData;
+                        ReturnUIData = YourCommandStructure.SendBackData;
                         break;
                 }
             }
@@ -141,7 +141,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 }
             }
 
-            return FReturnUIData;
+            return ReturnUIData;
         }
 
 

@@ -42,9 +42,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         private readonly Lazy<IShellService> FShellService;
 
         /// <summary>
-        /// The Show Message Serive for messagebox
+        /// The Show Message Service for messagebox
         /// </summary>
-        private readonly Lazy<IShowMessageService> FShowMessageSerive;
+        private readonly Lazy<IShowMessageService> FShowMessageService;
 
         /// <summary>
         /// The Engine controller.
@@ -92,7 +92,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FDataService = aDataSvr;
 
             // Resolved eagerly, because IntegrateProcess may need it before Initialize runs.
-            FShowMessageSerive = aContainer.GetExport<IShowMessageService>();
+            FShowMessageService = aContainer.GetExport<IShowMessageService>();
 
             FEngineController = FContainer.GetExport<ManagePlanGuideEngineController>();
             FHomeController = FContainer.GetExport<HomeController>();
@@ -135,7 +135,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             EngineControllerService lEngineControllerService = FContainer.GetExportedValue<EngineControllerService>();
             // Views send their commands through this delegate, so it must be set before any child
             // controller runs.
-            lEngineControllerService.ExecuteCommnad = ExecuteCommandHandle;
+            lEngineControllerService.ExecuteCommand = ExecuteCommandHandle;
 
             FTabHeaderController.Value.Initialize();
             FDescController.Value.Initialize();
@@ -296,7 +296,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                 if (lData.SetDatabase != lCurrentTabSession.Database)
                                 {
                                     IShellService lCurrentShell = FContainer.GetExportedValue<IShellService>();
-                                    bool lIsContinue = FShowMessageSerive.Value.ShowYesNoQuestion(lCurrentShell.ShellView, "Confirmation", string.Format(rcString.Confirm_ChangeDatabase, lData.SetDatabase));
+                                    bool lIsContinue = FShowMessageService.Value.ShowYesNoQuestion(lCurrentShell.ShellView, "Confirmation", string.Format(rcString.Confirm_ChangeDatabase, lData.SetDatabase));
                                     if (lIsContinue)
                                     {
                                         TabHeaderService lTabHeaderService = FContainer.GetExportedValue<TabHeaderService>();

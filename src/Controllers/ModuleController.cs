@@ -51,7 +51,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             ITabService tabService = FContainer.GetExportedValue<ITabService>();
             // 50 is the tab's ordering value. The same text is used for both header and tooltip.
             tabService.AddTabItem(C_ManagePlanGuideTooltip,
-                                    new DTabShowAction(SeletedModule), UnSeletedModule,
+                                    new DTabShowAction(SelectedModule), UnSelectedModule,
                                     50,
                                     LabModules.PlanGuideManagement, true,
                                     C_ManagePlanGuideTooltip);
@@ -60,7 +60,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// <summary>
         /// Run the initial process flow.
         /// </summary>
-        private void SeletedModule(bool aIsFirstTime, object aTag)
+        private void SelectedModule(bool aIsFirstTime, object aTag)
         {
             if (aIsFirstTime)
             {
@@ -89,7 +89,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// <summary>
         /// Perform some process after unselected.
         /// </summary>
-        private void UnSeletedModule()
+        private void UnSelectedModule()
         {
             // Nothing
         }

@@ -36,7 +36,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         private Lazy<IDataService> FDataSvr;
         
         private readonly DelegateCommand FImportCommand;
-        private readonly DelegateCommand FOpenFileCommmand;
+        private readonly DelegateCommand FOpenFileCommand;
 
         private readonly IEngineControllerService FEngineService;
         private readonly Lazy<ISynchronizationService> FSynchronizationService;
@@ -81,8 +81,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             this.FPGImportViewModel = aPGImportViewModel;
             this.FShellSvr = aShellSvr;
             this.FDataSvr = aDataSvr;
-            this.FImportCommand = new DelegateCommand(ImprotProc, CanImportProc);
-            this.FOpenFileCommmand = new DelegateCommand(OpenFileProc);
+            this.FImportCommand = new DelegateCommand(ImportProc, CanImportProc);
+            this.FOpenFileCommand = new DelegateCommand(OpenFileProc);
             this.FEngineService = aEngineService;
             this.FSynchronizationService = aSynchronizationService;
             this.FMainService = aMainService;
@@ -248,7 +248,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                 }
                                 if (aCallBackMsgType == TMessageType.EngineNotify)
                                 {
-                                    // Clearing the flag here, not in ImprotProc, keeps the dialog
+                                    // Clearing the flag here, not in ImportProc, keeps the dialog
                                     // busy until the asynchronous engine work has finished.
                                     AnyJobInProcess = false;
 
@@ -290,7 +290,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// Sets the busy flag before validation so a second click is refused while validation
         /// dialogs are open.
         /// </summary>
-        private void ImprotProc()
+        private void ImportProc()
         {
             if (FAnyJobInProcess)
             {
@@ -299,7 +299,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
             AnyJobInProcess = true;
             // Cleared again when validation fails, when there is no current session or when no
-            // ExecuteCommnad handler is set; else the engine's EngineNotify clears it.
+            // ExecuteCommand handler is set; else the engine's EngineNotify clears it.
             if (ValidateImportPath() && ValidateBackUpPath())
             {
                 if (FDataSvr.Value.CurrentSession != null)
@@ -331,8 +331,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     var dataCmdStru = new ManagePlanGuideCommandStructure() { Command = ManagePlanGuideCommand.ImportPlanGuide, CommandData = sessions, IsDispatcher = true,
                         GetXML = GetXMLHandle, CommandProgress = FMainService.Value.StatusBarNotificationService.RequestMarqueeProgress(ProgressKey.Parse(session.ID)), EngineRequest = EngineRequestHandle };
 
-                    if(FEngineService.ExecuteCommnad !=null)
-                        FEngineService.ExecuteCommnad(dataCmdStru);
+                    if(FEngineService.ExecuteCommand !=null)
+                        FEngineService.ExecuteCommand(dataCmdStru);
                     else
                         AnyJobInProcess = false;
                 }
@@ -364,7 +364,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FPGImportViewModel.Value.TargetDBView = FPGTargetDBOperationViewModel.Value.View;
 
             FPGImportViewModel.Value.ImportCommand = FImportCommand;
-            FPGImportViewModel.Value.OpenFileCommand = FOpenFileCommmand;
+            FPGImportViewModel.Value.OpenFileCommand = FOpenFileCommand;
 
             FPGOperationResultViewModel.Value.ActionType = rcString.Action_Imported;
 

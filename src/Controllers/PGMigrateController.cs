@@ -230,7 +230,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             // while the checks are showing dialogs. Every early return below must reset it.
             AnyJobInProcess = true;
 
-            if (!ValidateConnecitonProfile()
+            if (!ValidateConnectionProfile()
                 || !ValidateBackUpPath())
             {
                 AnyJobInProcess = false;
@@ -306,9 +306,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     EngineRequest = EngineRequestHandle
                 };
 
-                if (FEngineService.ExecuteCommnad != null)
+                if (FEngineService.ExecuteCommand != null)
                 {
-                    FEngineService.ExecuteCommnad(tCommandStru);
+                    FEngineService.ExecuteCommand(tCommandStru);
                 }
                 else
                 {
@@ -347,16 +347,16 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         }
         private void ShowWaitCursor()
         {
-            ISynchroniseCursorService tSycCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
-            tSycCursorSvr.ShowWaitCursor(true);
+            ISynchroniseCursorService tSyncCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
+            tSyncCursorSvr.ShowWaitCursor(true);
         }
         private void HideWaitCursor()
         {
-            ISynchroniseCursorService tSycCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
-            tSycCursorSvr.HideWaitCursor();
+            ISynchroniseCursorService tSyncCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
+            tSyncCursorSvr.HideWaitCursor();
         }
        
-        private bool ValidateConnecitonProfile()
+        private bool ValidateConnectionProfile()
         {
             try
             {
@@ -591,7 +591,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         public ScopeObjectScriptController(CompositionContainer aContainer,
             Lazy<ScopeObjectScriptViewModel> aScopeViewModel)
         {
-            FScopeObjectScriptViewModle = aScopeViewModel;
+            FScopeObjectScriptViewModel = aScopeViewModel;
             FContainer = aContainer;
             FShellSvr = FContainer.GetExport<IShellService>();
         }
@@ -606,8 +606,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 // Uses the data service's current plan guide, not anything taken from aData. aData
                 // only selects which column was clicked.
                 PlanGuide planguide = FContainer.GetExport<IDataService>().Value.CurrentPlanGuide;
-                PlanGuideInfoDataModel tInfoModle = aData as PlanGuideInfoDataModel;
-                if (tInfoModle != null)
+                PlanGuideInfoDataModel tInfoModel = aData as PlanGuideInfoDataModel;
+                if (tInfoModel != null)
                 {
                     try
                     {
@@ -615,25 +615,25 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                         tSyncCursor.ShowWaitCursor(true);
                         // The highlight colour is read from the stored preference each time the
                         // viewer opens.
-                        FScopeObjectScriptViewModle.Value.HighlightRGB = TConnectionManager.GetStrParameterValue(TParaBase.SSParameterKey.ManagePlanGuide_SelectRGB);
+                        FScopeObjectScriptViewModel.Value.HighlightRGB = TConnectionManager.GetStrParameterValue(TParaBase.SSParameterKey.ManagePlanGuide_SelectRGB);
                         
                         // Column names are compared literally, so they must match the grid's
                         // header text. Any other column sets nothing but still opens the dialog.
-                        if (tInfoModle.ColumnName == "Scope Batch")
+                        if (tInfoModel.ColumnName == "Scope Batch")
                         {
-                            FScopeObjectScriptViewModle.Value.CaptionString = "Scope Batch";
-                            FScopeObjectScriptViewModle.Value.HeaderText = string.Format(rcString.HighlighMessage, planguide.Name);
-                            FScopeObjectScriptViewModle.Value.SQLText = planguide.ScopeBatch;
-                            FScopeObjectScriptViewModle.Value.HighlighSQLText = planguide.QueryText;
+                            FScopeObjectScriptViewModel.Value.CaptionString = "Scope Batch";
+                            FScopeObjectScriptViewModel.Value.HeaderText = string.Format(rcString.HighlighMessage, planguide.Name);
+                            FScopeObjectScriptViewModel.Value.SQLText = planguide.ScopeBatch;
+                            FScopeObjectScriptViewModel.Value.HighlighSQLText = planguide.QueryText;
                         }
-                        else if (tInfoModle.ColumnName == "Scope Object Name")
+                        else if (tInfoModel.ColumnName == "Scope Object Name")
                         {
-                            FScopeObjectScriptViewModle.Value.CaptionString = "DLL Script - " + planguide.ScopeObjectName;
-                            FScopeObjectScriptViewModle.Value.HeaderText = string.Format(rcString.HighlighMessage, planguide.Name);
+                            FScopeObjectScriptViewModel.Value.CaptionString = "DLL Script - " + planguide.ScopeObjectName;
+                            FScopeObjectScriptViewModel.Value.HeaderText = string.Format(rcString.HighlighMessage, planguide.Name);
                             // The scope object's script is fetched on demand from the data service
                             // for the current session.
-                            FScopeObjectScriptViewModle.Value.SQLText = FContainer.GetExport<IDataService>().Value.GetPlanGuideScopeObjDDLScript(FContainer.GetExport<IDataService>().Value.CurrentSession, planguide).ScopeObjectScript;
-                            FScopeObjectScriptViewModle.Value.HighlighSQLText = planguide.QueryText;
+                            FScopeObjectScriptViewModel.Value.SQLText = FContainer.GetExport<IDataService>().Value.GetPlanGuideScopeObjDDLScript(FContainer.GetExport<IDataService>().Value.CurrentSession, planguide).ScopeObjectScript;
+                            FScopeObjectScriptViewModel.Value.HighlighSQLText = planguide.QueryText;
                         }
                     }
                     finally
@@ -642,20 +642,20 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                         tSyncCursor.HideWaitCursor();
                     }
                     Lazy<IDialogService> dialogService = FContainer.GetExport<IDialogService>();
-                    dialogService.Value.ShowDialog(FShellSvr.Value.ShellView as IView, FScopeObjectScriptViewModle.Value);
+                    dialogService.Value.ShowDialog(FShellSvr.Value.ShellView as IView, FScopeObjectScriptViewModel.Value);
                 }
             }
             finally
             {
                 // The view model is released after the dialog closes and the field is set to null,
                 // so one instance of this controller serves a single Run.
-                FContainer.ReleaseExport<ScopeObjectScriptViewModel>(FScopeObjectScriptViewModle);
-                FScopeObjectScriptViewModle = null;
+                FContainer.ReleaseExport<ScopeObjectScriptViewModel>(FScopeObjectScriptViewModel);
+                FScopeObjectScriptViewModel = null;
             }
 
         }
         #region ..Fields..
-        private Lazy<ScopeObjectScriptViewModel> FScopeObjectScriptViewModle;
+        private Lazy<ScopeObjectScriptViewModel> FScopeObjectScriptViewModel;
         private readonly Lazy<IShellService> FShellSvr;
         #endregion
     }

@@ -71,7 +71,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 var shellService = FContainer.GetExportedValue<IShellService>();
 			    // The duplicate-session check is passed to the dialog so it can reject a
 			    // connection that already has an open tab.
-			    if (selectConnectionViewModel.Value.ShowDialog(shellService.ShellView, LabModules.ManagePlanGuide, FContainer.GetExport<IDataService>().Value.CheckIsSameSessionExsit))
+			    if (selectConnectionViewModel.Value.ShowDialog(shellService.ShellView, LabModules.ManagePlanGuide, FContainer.GetExport<IDataService>().Value.CheckIsSameSessionExist))
 			    {
 			        FSelectedProfile = selectConnectionViewModel.Value.SelectedProfile;
 			        FSelectedDatabase = selectConnectionViewModel.Value.SelectedDatabase;

@@ -18,7 +18,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Interfaces
 
         PGSession CurrentSession { get; set;}
 
-        PGSession PerviousSession { get; }
+        PGSession PreviousSession { get; }
 
         PlanGuide CurrentPlanGuide { get; set; }
 
@@ -30,7 +30,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Interfaces
         /// </summary>
         List<int> SelectedPlanGuidesIndex { get; set; }
 
-        PlanGuide PerviousPlanGuide { get; }
+        PlanGuide PreviousPlanGuide { get; }
 
         PGSession AddSession(PGSession aSession);
 
@@ -56,6 +56,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Interfaces
 
         void ModifySession(PGSession aSession);
 
-        bool CheckIsSameSessionExsit(string aConnectProfile);
+        bool CheckIsSameSessionExist(string aConnectProfile);
     }
 }

@@ -9,6 +9,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Interfaces
         /// Exposed as a delegate property, not a method, so callers invoke it with a command
         /// structure and cast the object result themselves.
         /// </summary>
-        Func<ManagePlanGuideCommandStructure, object> ExecuteCommnad { get; }
+        Func<ManagePlanGuideCommandStructure, object> ExecuteCommand { get; }
     }
 }

@@ -19,6 +19,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// null until that code assigns it, and callers invoke whatever delegate is current at call
         /// time.
         /// </summary>
-        public Func<ManagePlanGuideCommandStructure, object> ExecuteCommnad { get; internal set; }
+        public Func<ManagePlanGuideCommandStructure, object> ExecuteCommand { get; internal set; }
     }
 }

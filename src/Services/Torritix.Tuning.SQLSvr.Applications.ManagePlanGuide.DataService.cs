@@ -35,8 +35,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
 
         private PlanGuide FCurrentPlanGuide;
         private PGSession FCurrentPGSession;
-        private PGSession FPerviousSession;
-        private PlanGuide FPerviousPlanGuide;
+        private PGSession FPreviousSession;
+        private PlanGuide FPreviousPlanGuide;
 
         private bool FShowLoading;
 
@@ -82,33 +82,33 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             set
             {
                 // Reference comparison, so assigning the same session again neither moves it into
-                // PerviousSession nor clears its guides.
+                // PreviousSession nor clears its guides.
                 if (FCurrentPGSession != value)
                 {
-                    // The outgoing session becomes PerviousSession, whose setter empties that
+                    // The outgoing session becomes PreviousSession, whose setter empties that
                     // session's PlanGuides. Only the current session keeps a loaded list.
-                    PerviousSession = FCurrentPGSession;
+                    PreviousSession = FCurrentPGSession;
                     FCurrentPGSession = value;
                     RaisePropertyChanged(() => CurrentSession);
                 }
             }
         }
 
-        public PGSession PerviousSession
+        public PGSession PreviousSession
         {
-            get { return FPerviousSession; }
+            get { return FPreviousSession; }
             private set
             {
-                if (FPerviousSession != value)
+                if (FPreviousSession != value)
                 {
-                    FPerviousSession = value;
-                    if (FPerviousSession != null)
+                    FPreviousSession = value;
+                    if (FPreviousSession != null)
                     {
                         // Frees the plan guides of a session that is no longer shown. Switching
                         // back to it needs a fresh list command to repopulate it.
-                        FPerviousSession.PlanGuides.Clear();
+                        FPreviousSession.PlanGuides.Clear();
                     }
-                    RaisePropertyChanged(() => PerviousSession);
+                    RaisePropertyChanged(() => PreviousSession);
                 }
             }
         }
@@ -121,23 +121,23 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 if (FCurrentPlanGuide != value)
                 {
                     // Same hand-over as sessions, but the previous plan guide keeps its data.
-                    PerviousPlanGuide = FCurrentPlanGuide;
+                    PreviousPlanGuide = FCurrentPlanGuide;
                     FCurrentPlanGuide = value;
                     RaisePropertyChanged(() => CurrentPlanGuide);
                 }
             }
         }
 
-        public PlanGuide PerviousPlanGuide
+        public PlanGuide PreviousPlanGuide
         {
-            get { return FPerviousPlanGuide; }
+            get { return FPreviousPlanGuide; }
             private set
             {
                 // Compares through the property getter, which reads the same field.
-                if (PerviousPlanGuide != value)
+                if (PreviousPlanGuide != value)
                 {
-                    FPerviousPlanGuide = value;
-                    RaisePropertyChanged(() => PerviousPlanGuide);
+                    FPreviousPlanGuide = value;
+                    RaisePropertyChanged(() => PreviousPlanGuide);
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            FEngineService.ExecuteCommnad(tempCommandStructure);
+            FEngineService.ExecuteCommand(tempCommandStructure);
             
             // Set by the ConnectToDatabase reply handler. If no readable result arrived, this is
             // null, which tells the caller that the session was refused.
@@ -277,7 +277,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                     EngineRequest = EngineRequestHandle
                 };
 
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
 
                 return tempCommandStructure.SendBackData as PGSession;
             }
@@ -325,9 +325,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
 
             // Skips execution silently when no engine delegate is attached. The busy key stays
             // taken in that case.
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
         }
 
@@ -366,9 +366,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
         }
        
@@ -406,9 +406,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
         }
 
@@ -444,9 +444,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
         }
 
@@ -487,9 +487,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             // collide with the progress entry of one already running on the same session.
             FListPlanGuideCommand.CommandProgress = FMainService.StatusBarNotificationService.RequestMarqueeProgress(ProgressKey.Parse(aSession.ID + FListPlanGuideCommand.Identifier));//listPlanguide need identifier in case of already executed.
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(FListPlanGuideCommand);
+                FEngineService.ExecuteCommand(FListPlanGuideCommand);
             }
 
         }
@@ -518,14 +518,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// </summary>
         void DoEngineRequestHandle(IWPFCommandData<ManagePlanGuideCommand> aCommandData, string[] aReturnMessage, TMessageType aType)
         {
-            ManagePlanGuideCommandStructure tempCommmandStruct = aCommandData as ManagePlanGuideCommandStructure;
+            ManagePlanGuideCommandStructure tempCommandStruct = aCommandData as ManagePlanGuideCommandStructure;
 
-            ObservableCollection<PGSession> tempSessions = tempCommmandStruct.CommandData as ObservableCollection<PGSession>;
+            ObservableCollection<PGSession> tempSessions = tempCommandStruct.CommandData as ObservableCollection<PGSession>;
 
             #region Deal with failure
             // Replies to a superseded list command only release their busy key. Nothing else
             // happens, and the error check is skipped.
-            if (tempCommmandStruct.IsOutOfDate)
+            if (tempCommandStruct.IsOutOfDate)
             {
                 RemoveConcurrent(aCommandData.Command, tempSessions[0]);
                 return;
@@ -561,7 +561,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
 
                                     FPGSessions.Add(tempRetSessions[0]);
                                     // The new session becomes current, which moves the old current
-                                    // session into PerviousSession and clears its guides.
+                                    // session into PreviousSession and clears its guides.
                                     CurrentSession = tempRetSessions[0];
                                     aCommandData.SendBackData = tempRetSessions[0];
                                 }
@@ -628,7 +628,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                         aCommandData.CommandProgress.SendCompletedProgress(ProgressConstants.GetOperationMessage_Completed(aCommandData.Command, tempCurrentSession));
                                     }
 
-                                    UpdateTotolCountAtStatusBar();
+                                    UpdateTotalCountAtStatusBar();
                                 }
                                 #endregion
                             }
@@ -663,11 +663,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     ShowLoading = true;
                                     CurrentPlanGuide = null;
                                     // Reset after CurrentPlanGuide, because that assignment would
-                                    // otherwise move the old guide into PerviousPlanGuide.
-                                    PerviousPlanGuide = null;
+                                    // otherwise move the old guide into PreviousPlanGuide.
+                                    PreviousPlanGuide = null;
                                     aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
 
-                                    UpdateTotolCountAtStatusBar();
+                                    UpdateTotalCountAtStatusBar();
                                 }
                                 else if (tempType == TMessageType.Result)
                                 {
@@ -703,10 +703,10 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     }
 
                                     // Cleared before the count update, since
-                                    // UpdateTotolCountAtStatusBar shows nothing while loading.
+                                    // UpdateTotalCountAtStatusBar shows nothing while loading.
                                     ShowLoading = false;
 
-                                    UpdateTotolCountAtStatusBar();
+                                    UpdateTotalCountAtStatusBar();
 
                                     /*Due to userControl bind only.Every data binding with the same PlanGuideCollection but not different PlanGuide,so to update
                                      * data binding with PlanGuideCollection,so re-assign PlanGuides collection to itself*/
@@ -824,7 +824,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// <summary>
         /// Shows an empty total when there is no current session or a list is still loading.
         /// </summary>
-        private void UpdateTotolCountAtStatusBar()
+        private void UpdateTotalCountAtStatusBar()
         {
             string tempTotalString = string.Empty;
             if (CurrentSession != null && ShowLoading == false)
@@ -841,9 +841,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// </summary>
         private void SetCurrentPlanGuide()
         {
-            CommonObservableCollection<PlanGuide> tempPGLiges = CurrentSession.PlanGuides;
+            CommonObservableCollection<PlanGuide> tempPGList = CurrentSession.PlanGuides;
             CurrentSession.PlanGuides = null;
-            CurrentSession.PlanGuides = tempPGLiges;
+            CurrentSession.PlanGuides = tempPGList;
         }
 
         /// <summary>
@@ -878,9 +878,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
         }
 
@@ -911,9 +911,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            if (FEngineService.ExecuteCommnad != null)
+            if (FEngineService.ExecuteCommand != null)
             {
-                FEngineService.ExecuteCommnad(tempCommandStructure);
+                FEngineService.ExecuteCommand(tempCommandStructure);
             }
 
             return tempCommandStructure.SendBackData as PlanGuide;
@@ -942,7 +942,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 EngineRequest = EngineRequestHandle
             };
 
-            FEngineService.ExecuteCommnad(tempCommandStructure);
+            FEngineService.ExecuteCommand(tempCommandStructure);
         }
 
         /// <summary>
@@ -974,7 +974,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// </summary>
         /// <param name="aConnectProfile"></param>
         /// <returns></returns>
-        public bool CheckIsSameSessionExsit(string aConnectProfile)
+        public bool CheckIsSameSessionExist(string aConnectProfile)
         {
             bool tempExisted = false;
 

@@ -38,8 +38,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels
         #region Constructor
 
         [ImportingConstructor]
-        public DeletePlanGuideViewModel(IDeletePlanGuideView aDeleltePlanGuideView)
-            : base(aDeleltePlanGuideView)
+        public DeletePlanGuideViewModel(IDeletePlanGuideView aDeletePlanGuideView)
+            : base(aDeletePlanGuideView)
         {
 
         }

@@ -18,7 +18,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels
       /// <summary>
       /// Stays null until a caller sets MainService; the constructor never assigns it.
       /// </summary>
-      IManagePlanGuideMainService FMainServerice;
+      IManagePlanGuideMainService FMainService;
 
       #endregion // Fields
 
@@ -33,12 +33,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels
 
       public IManagePlanGuideMainService MainService
       {
-         get { return FMainServerice; }
+         get { return FMainService; }
          set
          {
-            if (FMainServerice != value)
+            if (FMainService != value)
             {
-               FMainServerice = value;
+               FMainService = value;
                // This literal must match the property name, because a rename would stop the
                // notification with no compile error.
                RaisePropertyChanged("MainService");
