@@ -10,7 +10,7 @@ using Xunit;
 namespace ManagePlanGuide.Tests
 {
     /// <summary>
-    /// Jobs 11-15, 17 and 18 from the start: drop, export, import, migrate, the script views, send
+    /// From the start: drop, export, import, migrate, the script views, send
     /// SQL to the other modules and the integration commands coming in. Files go to a temporary
     /// folder, removed after each test.
     /// </summary>
@@ -72,7 +72,7 @@ namespace ManagePlanGuide.Tests
         #endregion
 
         [Fact]
-        public void Job11DropListsRelatedGuidesBacksThemUpAndRefusesAMissingFolder()
+        public void DropListsRelatedGuidesBacksThemUpAndRefusesAMissingFolder()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {
@@ -101,7 +101,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job12ExportWritesTheSelectedGuidesAndAnEmptyNameDisablesOk()
+        public void ExportWritesTheSelectedGuidesAndAnEmptyNameDisablesOk()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {
@@ -119,7 +119,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job13ImportOverwritesWithBackupShowsTheCountsAndRefreshesOnClose()
+        public void ImportOverwritesWithBackupShowsTheCountsAndRefreshesOnClose()
         {
             File.WriteAllText(FileIn("in.qsosspg"), "<Sessions><Session ConnectionProfile=\"Server=SRV9\" Database=\"Sales\">"
                 + "<PlanGuide Name=\"pg_RecentOrders\" ScopeType=\"SQL\"><QueryText>SELECT 1</QueryText><Hints>OPTION (MAXDOP 2)</Hints></PlanGuide>"
@@ -149,7 +149,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job14MigrateRefusesBadTargetsCreatesOnTheTargetAndCopiesResultsBack()
+        public void MigrateRefusesBadTargetsCreatesOnTheTargetAndCopiesResultsBack()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {
@@ -176,7 +176,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job15ScriptsShowTheBatchAndTheObjectFromTheServerWithTheQueryHighlighted()
+        public void ScriptsShowTheBatchAndTheObjectFromTheServerWithTheQueryHighlighted()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {
@@ -195,7 +195,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job17SendHandsTheCurrentGuideToSQLRewriteAndPlanControl()
+        public void SendHandsTheCurrentGuideToSQLRewriteAndPlanControl()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {
@@ -217,7 +217,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job18OtherModulesSelectTheModuleOpenGuidesAndCreateAGuide()
+        public void OtherModulesSelectTheModuleOpenGuidesAndCreateAGuide()
         {
             using (ShellHarness lHarness = new ShellHarness())
             {

@@ -7,7 +7,7 @@ using Xunit;
 namespace ManagePlanGuide.Tests
 {
     /// <summary>
-    /// Jobs 2-10, 16 and 19, each from the start as a person plays them through the text shell.
+    /// The session jobs, each from the start as a person plays them through the text shell.
     /// </summary>
     public class SessionJobTests
     {
@@ -30,7 +30,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job2_NewSessionOpensTabListsGuidesAndRefusesSameOrDeadConnection()
+        public void NewSessionOpensTabListsGuidesAndRefusesSameOrDeadConnection()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -52,7 +52,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job3_DatabaseListSwitchesTheSessionAndBack()
+        public void DatabaseListSwitchesTheSessionAndBack()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -71,7 +71,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job4_TabShowsThatSessionsGuides()
+        public void TabShowsThatSessionsGuides()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -91,7 +91,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job5_CloseTabDisconnectsRefusedWhileItsRefreshIsQueued()
+        public void CloseTabDisconnectsRefusedWhileItsRefreshIsQueued()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -118,7 +118,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job6_RefreshReloadsTheServersGuides()
+        public void RefreshReloadsTheServersGuides()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -136,7 +136,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job7_SelectShowsCountAndTheFirstGuidesDetail()
+        public void SelectShowsCountAndTheFirstGuidesDetail()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -156,7 +156,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job8_EnableSetsTheSelectedGuidesEnabled()
+        public void EnableSetsTheSelectedGuidesEnabled()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -173,7 +173,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job9_DisableClearsTheSelectedGuidesEnabled()
+        public void DisableClearsTheSelectedGuidesEnabled()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -191,7 +191,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job10_ValidateMarksValidAndInvalidAndIsRefusedOnSql2000()
+        public void ValidateMarksValidAndInvalidAndIsRefusedOnSql2000()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -211,7 +211,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job16_FilterButtonShowsAndHidesThePanel()
+        public void FilterButtonShowsAndHidesThePanel()
         {
             using (ShellHarness lShell = new ShellHarness())
             {
@@ -225,7 +225,7 @@ namespace ManagePlanGuide.Tests
         }
 
         [Fact]
-        public void Job19_QuitRefusedWhileWorkIsQueuedThenShutsDown()
+        public void QuitRefusedWhileWorkIsQueuedThenShutsDown()
         {
             using (ShellHarness lShell = new ShellHarness())
             {

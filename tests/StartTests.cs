@@ -5,7 +5,7 @@ using Xunit;
 namespace ManagePlanGuide.Tests
 {
     /// <summary>
-    /// Job 1, the start: composed as the example composes it, the module adds its tab; selecting
+    /// The start: composed as the example composes it, the module adds its tab; selecting
     /// the tab shows the description view and the tab header and attaches the module's status bar.
     /// </summary>
     public class StartTests

@@ -200,7 +200,7 @@ namespace TextShell
     }
 
     /// <summary>
-    /// Path checks (DESIGN §5): bad folder or file name, missing file, and the yes/no question
+    /// Path checks: bad folder or file name, missing file, and the yes/no question
     /// before an existing file is replaced.
     /// </summary>
     [Export(typeof(IFileHelper))]
