@@ -203,11 +203,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 			{
 				string retMsg = null;
 				var aShellSvc = FContainer.GetExportedValue<IShellService>();
-				var aMsgService = FContainer.GetExportedValue<IFileHelper>();
+				var aFileHelper = FContainer.GetExportedValue<IFileHelper>();
 
 				// Continue and Valid pass; Invalid, Error and Warning all reject OK and return the
 				// message to the dialog.
-				var aMsgCategory = aMsgService.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
+				var aMsgCategory = aFileHelper.CheckDirectoryAndFileNameInvalid(FDeletePlanGuideViewModel.Value.DefaultBackUpFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
 				if(aMsgCategory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);

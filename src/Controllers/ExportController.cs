@@ -156,11 +156,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 				ShowWaitCursor();
 
 				var aShellSvc = FContainer.GetExportedValue<IShellService>();
-				var aMsgService = FContainer.GetExportedValue<IFileHelper>();
+				var aFileHelper = FContainer.GetExportedValue<IFileHelper>();
 
 				// Continue and Valid pass; Invalid, Error and Warning all keep the dialog open,
 				// with retMsg as the message.
-				var aMsgCategory = aMsgService.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
+				var aMsgCategory = aFileHelper.CheckDirectoryAndFileNameInvalid(FExportViewModel.Value.DefaultExportFullName, CheckDirectory.FileIsAvailable, aShellSvc.ShellView, out retMsg);
 				if(aMsgCategory == PathValidateResult.Invalid)
 				{
 					UserMessage aUserMessage = new UserMessage(retMsg, UserMessage.MsgCategory.File);

@@ -423,14 +423,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
 
         private void ShowWaitCursor()
         {
-            var aSysAccessCtrlSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
-            aSysAccessCtrlSvr.ShowWaitCursor(true);
+            var aSyncCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
+            aSyncCursorSvr.ShowWaitCursor(true);
         }
 
         private void HideWaitCursor()
         {
-            var aSysAccessCtrlSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
-            aSysAccessCtrlSvr.HideWaitCursor();
+            var aSyncCursorSvr = FContainer.GetExportedValue<ISynchroniseCursorService>();
+            aSyncCursorSvr.HideWaitCursor();
         }
 
         /// <summary>

@@ -118,10 +118,10 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         
         private void DoEngineRequestHandle(IWPFCommandData<ManagePlanGuideCommand> aCommandData, string[] aReturnMessage, TMessageType aType)
         {
-            string webMsg = string.Empty;
+            string errorMsg = string.Empty;
             // When the engine reports an error, none of the messages is processed and only the
             // error text is shown.
-            if (!ManagePlanGuideUtil.HasError(aCommandData.Command, aReturnMessage, out webMsg))
+            if (!ManagePlanGuideUtil.HasError(aCommandData.Command, aReturnMessage, out errorMsg))
             {
                 // Every returned message is handled with the same message type, aType.
                 for (int i = 0; i < aReturnMessage.Length; i++)
@@ -202,7 +202,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             {
                 IShellService tShellSvr = FContainer.GetExportedValue<IShellService>();
                 IShowMessageService tMessageSvr = FContainer.GetExportedValue<IShowMessageService>();
-                tMessageSvr.ShowError(tShellSvr.ShellView, webMsg);
+                tMessageSvr.ShowError(tShellSvr.ShellView, errorMsg);
             }
         }
         private void EngineRequestHandle(IWPFCommandData<ManagePlanGuideCommand> aCommandData, string[] aReturnMessage, TMessageType aType)
@@ -361,7 +361,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             try
             {
                 ShowWaitCursor();
-                string tWebMesg = null;
+                string tMessage = null;
                 IShellService tShellSvr = FContainer.GetExportedValue<IShellService>();
                 // Connection check for the target profile. Azure targets are rejected, and the
                 // message depends on whether the version also matches SelectDBVersionCategory.
@@ -373,11 +373,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     {
                         if (ConnectionProfile.MatchVersionCategory(tDBAccessHelper.SQLSvrVersion, DBVersionCategories.SelectDBVersionCategory))
                         {
-                            tWebMesg = rcString.PlanGuide_NoSupport;
+                            tMessage = rcString.PlanGuide_NoSupport;
                         }
                         else
                         {
-                            tWebMesg = rcString.SQLAzureNotSupportPlanGuide;
+                            tMessage = rcString.SQLAzureNotSupportPlanGuide;
                         }
 
                         tMessageType = PathValidateResult.Error;
@@ -386,7 +386,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 else
                 {
                     // A failed connection is reported as an error using the ConnectionValid text.
-                    tWebMesg = rcString.ConnectionValid;
+                    tMessage = rcString.ConnectionValid;
                     tMessageType = PathValidateResult.Error;
                 }
                 tDBAccessHelper.Dispose();
@@ -407,13 +407,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                         case PathValidateResult.Error:
                             {
                                 IShowMessageService lMessageSvr = FContainer.GetExportedValue<IShowMessageService>();
-                                lMessageSvr.ShowError(tShellSvr.ShellView, "Error", tWebMesg);
+                                lMessageSvr.ShowError(tShellSvr.ShellView, "Error", tMessage);
                                 break;
                             }
                         case PathValidateResult.Warning:
                             {
                                 IShowMessageService lMessageSvr = FContainer.GetExportedValue<IShowMessageService>();
-                                lMessageSvr.ShowWarning(tShellSvr.ShellView, "Warning", tWebMesg);
+                                lMessageSvr.ShowWarning(tShellSvr.ShellView, "Warning", tMessage);
                                 break;
                             }
                     }
@@ -435,7 +435,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             
             try
             {
-                string tWebMesg = null;
+                string tMessage = null;
                 
                 ShowWaitCursor();
                 IShellService tShellSvr = FContainer.GetExportedValue<IShellService>();
@@ -445,7 +445,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                     .CheckDirectoryAndFileNameInvalid(FPGTargetDBOperationViewModel.Value.BackupPath
                     , CheckDirectory.Error
                     , tShellSvr.ShellView
-                    , out tWebMesg);
+                    , out tMessage);
                 if (tMessageType == PathValidateResult.Fail)
                 {
                     return false;
@@ -458,13 +458,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                         case PathValidateResult.Error:
                             {
                                 IShowMessageService lMessageSvr = FContainer.GetExportedValue<IShowMessageService>();
-                                lMessageSvr.ShowError(tShellSvr.ShellView, "Error", tWebMesg);
+                                lMessageSvr.ShowError(tShellSvr.ShellView, "Error", tMessage);
                                 break;
                             }
                         case PathValidateResult.Warning:
                             {
                                 IShowMessageService lMessageSvr = FContainer.GetExportedValue<IShowMessageService>();
-                                lMessageSvr.ShowWarning(tShellSvr.ShellView, "Warning", tWebMesg);
+                                lMessageSvr.ShowWarning(tShellSvr.ShellView, "Warning", tMessage);
                                 break;
                             }
                     }
@@ -495,7 +495,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         }
         #endregion
 
-        #region ..Public Methords..
+        #region ..Public Methods..
         /// <summary>
         /// Blocks until the dialog closes, then copies each migrated guide's status and message
         /// back into the current session.

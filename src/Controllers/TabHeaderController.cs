@@ -181,17 +181,17 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 session.Database = session.DefaultDatabase;
             }
 
-            var sessionID = FDataSvr.Value.AddSession(session);
+            var addedSession = FDataSvr.Value.AddSession(session);
             // A null ID means the data service refused the session and no tab is created.
-            if (sessionID != null)
+            if (addedSession != null)
             {
-                sessionID.DisplayDatabase = aDatabase;
+                addedSession.DisplayDatabase = aDatabase;
                 var connSvr = FContainer.GetExport<IConnectionProcService>();
                 var connName = connSvr.Value.ReverseConnectionString(aConnectionProfile);
-                sessionID.SessionName = connName;
+                addedSession.SessionName = connName;
                 // The connection profile becomes the tab Tag, which the selection, deletion and
                 // close handlers use as the lookup key.
-                var item = FTabService.Value.AddTabItem(sessionID.SessionName, TabItemSelected, TabItemUnSelected, sessionID.ConnectionProfile);
+                var item = FTabService.Value.AddTabItem(addedSession.SessionName, TabItemSelected, TabItemUnSelected, addedSession.ConnectionProfile);
                 FTabService.Value.SelectedTabItem = item;
             }
         }

@@ -571,7 +571,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                         case ManagePlanGuideCommand.DeletePlanGuides:
                             {
 
-                                #region Delete  PlanGuides commmand
+                                #region Delete  PlanGuides command
                                 if (tempType == TMessageType.Start)
                                 {
                                     aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
@@ -671,7 +671,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                 }
                                 else if (tempType == TMessageType.Result)
                                 {
-                                    #region Reuslt datas
+                                    #region Result datas
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
                                     if (tempRetSessions == null)
@@ -710,7 +710,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
 
                                     /*Due to userControl bind only.Every data binding with the same PlanGuideCollection but not different PlanGuide,so to update
                                      * data binding with PlanGuideCollection,so re-assign PlanGuides collection to itself*/
-                                    SetCurrentPlanGuide();
+                                    ReassignPlanGuides();
                                     #endregion
                                 }
                                 #endregion
@@ -839,7 +839,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// Setting null and then the same instance forces bindings on PlanGuides to refresh. The
         /// order matters: setting the same value alone might raise no change.
         /// </summary>
-        private void SetCurrentPlanGuide()
+        private void ReassignPlanGuides()
         {
             CommonObservableCollection<PlanGuide> tempPGList = CurrentSession.PlanGuides;
             CurrentSession.PlanGuides = null;
