@@ -79,13 +79,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide
 
 		public static string GetOperationMessage_Completed(ManagePlanGuideCommand aCommand, PGSession aSession)
 		{
-			string aMessage = string.Empty;
-
 			// The template receives two arguments in this order: {0} is the disabled count and {1}
 			// the invalid count from the session.
-			aMessage = string.Format(GetOperationMessage_Completed_Unformat(aCommand), aSession.NumberOfDisabledPlanGuides(), aSession.NumberOfInvalidPlanGuides());
-
-			return aMessage;
+			return string.Format(GetOperationMessage_Completed_Unformat(aCommand), aSession.NumberOfDisabledPlanGuides(), aSession.NumberOfInvalidPlanGuides());
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System.Waf.Applications;
 using System.Waf.Applications.Services;
 
 using Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels;
+using Torritix.Tuning.SQLSvr.Domain.ManagePlanGuide;
 
 using System.Collections.ObjectModel;
 using Torritix.Tuning.Common.Applications.Services;
@@ -30,10 +31,9 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
             FContainer = aContainer;
             FOpenFileCommand = new DelegateCommand(BackupFileCommand);
             FPGTargetDBOperationViewModel = FContainer.GetExport<PGTargetDBOperationViewModel>();
-            // Defaults the dialog to action 0 with backup turned on; the import result later
-            // treats action 0 as "skipped", so this default means existing plan guides are
-            // skipped.
-            FPGTargetDBOperationViewModel.Value.SelectedActionOnExistPG = 0;
+            // Defaults the dialog to Skip with backup turned on, so by default existing plan
+            // guides are skipped.
+            FPGTargetDBOperationViewModel.Value.SelectedActionOnExistPG = (int)TActionForExistPGS.Skip;
             FPGTargetDBOperationViewModel.Value.IsBackupPG = true;
             // Backup is on by default, so a default path is filled in to keep the import command
             // enabled before the user picks a file.

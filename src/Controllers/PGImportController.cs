@@ -150,7 +150,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private string GetXMLHandle(ManagePlanGuideCommand aCommand, object aCommandData)
         {
-            string aXMLData = string.Empty;
             string aResultData = string.Empty;
 
             if (aCommandData is ObservableCollection<PGSession>)
@@ -162,8 +161,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 aResultData = aCommandData.ToString();
             }
 
-            aXMLData = ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, aResultData);
-            return aXMLData;
+            return ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, aResultData);
         }
 
         /// <summary>
@@ -179,9 +177,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 {
                     ObservableCollection<PGSession> list = null;
                     PGSession aSession = null;
-                    TMessageType aCallBackMsgType = aType;
-                    ManagePlanGuideCommand aMsgCommand = aCommandData.Command;
-                    switch (aMsgCommand)
+                    switch (aCommandData.Command)
                     {
                         case ManagePlanGuideCommand.ImportPlanGuide:
                             {
@@ -189,12 +185,12 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                 // The message type is the same for every element of
                                 // aReturnMessage, so a Prompt batch with several entries starts
                                 // the progress once per entry.
-                                if (aCallBackMsgType == TMessageType.Prompt)
+                                if (aType == TMessageType.Prompt)
                                 {
                                     aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
                                 }
 
-                                if (aCallBackMsgType == TMessageType.Return)
+                                if (aType == TMessageType.Return)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out list);
                                     // An unreadable message is skipped. Only the first session of
@@ -218,9 +214,8 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                     }
 
                                     FPGImportViewModel.Value.IsImported = true;
-                                    // SelectedActionOnExistPG 0 is the skip action, matching the
-                                    // constructor default.
-                                    FPGOperationResultViewModel.Value.IsActionSkiped = FPGTargetDBOperationViewModel.Value.SelectedActionOnExistPG == 0;
+                                    // Skip is also the constructor default.
+                                    FPGOperationResultViewModel.Value.IsActionSkiped = FPGTargetDBOperationViewModel.Value.SelectedActionOnExistPG == (int)TActionForExistPGS.Skip;
                                     FPGOperationResultViewModel.Value.IsBackUpTextVisible = FPGTargetDBOperationViewModel.Value.IsBackupPG;
                                     // Keeps the old backup count when the engine reports 0 or
                                     // less, so an earlier positive count is not overwritten.
@@ -246,7 +241,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                         FCurrentOperationResult.UpdatePlanGuideResult(aSession.PlanGuides);
                                     }
                                 }
-                                if (aCallBackMsgType == TMessageType.EngineNotify)
+                                if (aType == TMessageType.EngineNotify)
                                 {
                                     // Clearing the flag here, not in ImportProc, keeps the dialog
                                     // busy until the asynchronous engine work has finished.

@@ -100,7 +100,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
         /// </summary>
         private string GetXMLHandle(ManagePlanGuideCommand aCommand, object aCommandData)
         {
-            string xmlText = string.Empty;
             string data = string.Empty;
             if (aCommandData is ObservableCollection<PGSession>)
             {
@@ -111,9 +110,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 data = aCommandData.ToString();
             }
                         
-            xmlText = ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, data);
-
-            return xmlText;
+            return ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, data);
         }
         
         private void DoEngineRequestHandle(IWPFCommandData<ManagePlanGuideCommand> aCommandData, string[] aReturnMessage, TMessageType aType)
@@ -128,15 +125,14 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                 {
                     ObservableCollection<PGSession> pgSessions = null;
                     PGSession pgSession = null;
-                    TMessageType messageType = aType;
                     switch (aCommandData.Command)
                     {
                         case ManagePlanGuideCommand.PGMigrate:
-                            if (messageType == TMessageType.mtStart)
+                            if (aType == TMessageType.mtStart)
                             {
                                 aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
                             }
-                            else if (messageType == TMessageType.mtResult)
+                            else if (aType == TMessageType.mtResult)
                             {
                                 // Each result message is read as a session collection, and only
                                 // its first session is used; an unreadable message is skipped.
@@ -187,7 +183,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Controllers
                                     
                                 }
                             }
-                            else if (messageType == TMessageType.mtFinish)
+                            else if (aType == TMessageType.mtFinish)
                             {
                                 // Clearing the flag here re-enables Migrate and allows the dialog
                                 // to close.

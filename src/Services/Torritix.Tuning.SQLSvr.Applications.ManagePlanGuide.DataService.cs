@@ -540,15 +540,13 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                 {
                     #region Deal with each return data
                     ObservableCollection<PGSession> tempRetSessions = null;
-                    PGSession tempSession = null;
-                    TMessageType tempType = aType;
 
                     switch (aCommandData.Command)
                     {
                         case ManagePlanGuideCommand.ConnectToDatabase:
                             {
                                 #region Commit To Database
-                                if (tempType == TMessageType.Result)
+                                if (aType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
@@ -572,7 +570,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                             {
 
                                 #region Delete  PlanGuides command
-                                if (tempType == TMessageType.Start)
+                                if (aType == TMessageType.Start)
                                 {
                                     aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
 
@@ -592,7 +590,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     // meanwhile.
                                     tempCurrentSession.PlanGuides.BeginDelete();
                                 }
-                                else if (tempType == TMessageType.Result)
+                                else if (aType == TMessageType.Result)
                                 {
                                     #region Confirm delete plan guides
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
@@ -613,7 +611,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     ManagePlanGuideUtil.RemovePlanGuides(tempPGSession, tempRetSessions[0]);
                                     #endregion
                                 }
-                                else if (tempType == TMessageType.Normal)
+                                else if (aType == TMessageType.Normal)
                                 {
                                     RemoveConcurrent(aCommandData.Command, tempSessions[0]);
                                     PGSession tempCurrentSession = null;
@@ -635,7 +633,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                             break;
                         case ManagePlanGuideCommand.DisconnectFromDatabase:
                             {
-                                if (tempType == TMessageType.Result)
+                                if (aType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
@@ -654,7 +652,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                         case ManagePlanGuideCommand.ListPlanGuide:
                             {
                                 #region List PlanGuides from Database
-                                if (tempType == TMessageType.Start)
+                                if (aType == TMessageType.Start)
                                 {
                                     // Assumes a current session exists. Clearing it and setting
                                     // ShowLoading first makes the total count show empty while
@@ -669,7 +667,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
 
                                     UpdateTotalCountAtStatusBar();
                                 }
-                                else if (tempType == TMessageType.Result)
+                                else if (aType == TMessageType.Result)
                                 {
                                     #region Result datas
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
@@ -689,7 +687,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     ManagePlanGuideUtil.AddPlanGuidesMessageList(tempCurrentSession, tempRetSessions[0]);
                                     #endregion
                                 }
-                                else if (tempType == TMessageType.Normal)
+                                else if (aType == TMessageType.Normal)
                                 {
                                     #region Complete
                                     RemoveConcurrent(aCommandData.Command, tempSessions[0]);
@@ -719,7 +717,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                         case ManagePlanGuideCommand.MergeSession:
                             {
                                 #region Get session's message/status
-                                if (tempType == TMessageType.Result)
+                                if (aType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
@@ -735,7 +733,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                     // because the lookup returns null.
                                     tempCurrentSession.Merge(tempRetSessions[0]);
                                 }
-                                else if (tempType == TMessageType.Normal)
+                                else if (aType == TMessageType.Normal)
                                 {
                                     RemoveConcurrent(aCommandData.Command, tempSessions[0]);
                                 }
@@ -745,7 +743,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                         case ManagePlanGuideCommand.GetSessionScript:
                             {
                                 #region GetPlanGuide DDL
-                                if (tempType == TMessageType.Result)
+                                if (aType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
@@ -769,11 +767,11 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                         case ManagePlanGuideCommand.ExportPlanGuide:
                             {
                                 #region Check, Enable, Disable PlanGuide
-                                if (tempType == TMessageType.Start)
+                                if (aType == TMessageType.Start)
                                 {
                                     aCommandData.CommandProgress.SendStartProgress(ProgressConstants.GetOperationMessage_Working(aCommandData.Command));
                                 }
-                                else if (tempType == TMessageType.Result)
+                                else if (aType == TMessageType.Result)
                                 {
                                     ManagePlanGuideXML.Read(aReturnMessage[i], out tempRetSessions);
 
@@ -791,7 +789,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
                                         ManagePlanGuideUtil.AddPlanGuidesMessageList(tempCurrentSession, tempRetSessions[0]);
                                     }
                                 }
-                                else if (tempType == TMessageType.Normal)
+                                else if (aType == TMessageType.Normal)
                                 {
                                     RemoveConcurrent(aCommandData.Command, tempSessions[0]);
 
@@ -953,7 +951,6 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
         /// <returns></returns>
         private string GetXMLHandle(ManagePlanGuideCommand aCommand, object aCommandData)
         {
-            string tempXMLData = string.Empty;
             string tempDataString = string.Empty;
             // Session collections are serialized as XML. Any other data is sent as its ToString
             // text, and null would throw.
@@ -965,8 +962,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.Services
             {
                 tempDataString = aCommandData.ToString();
             }
-            tempXMLData = ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, tempDataString);
-            return tempXMLData;
+            return ManagePlanGuideUtil.AttachtoXMLCommand(aCommand, tempDataString);
         }
 
         /// <summary>
