@@ -24,7 +24,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels
 
         #endregion // Const Values
 
-        #region Fileds
+        #region Fields
 
         private string FActionType;
         private PGOparetionResultDataModel FResult;
@@ -34,7 +34,7 @@ namespace Torritix.Tuning.SQLSvr.Applications.ManagePlanGuide.ViewModels
         private bool FIsActionSkiped;
         private bool FIsBackUpTextVisible;
 
-        #endregion // Fileds
+        #endregion // Fields
 
         #region Constructor
 
